@@ -396,6 +396,9 @@ public class PlayerController : Teleportable, IFloorCallbacks, Inputs
 
     IEnumerator getPath(Vector3 target)
     {
+        NavMeshPath path = new NavMeshPath();
+        navigationAgent.CalculatePath(target, path);
+        DrawPath(path);
         yield return null;
     }
 

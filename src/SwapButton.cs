@@ -9,7 +9,7 @@ using System.Linq;
 /// Wall button that toggles every wired ColorWallTeleport between green and blue when the player
 /// taps it while on the same floor.
 /// </summary>
-public class SwapButton : WirePart, Inputs
+public class SwapButton : WirePart, IFloorCallbacks, Inputs
 {
     private PlayerController player;
     private InputController inputController;

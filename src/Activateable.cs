@@ -1,0 +1,6 @@
+/// <summary>
+/// Something a computer switches when it is hacked.
+/// </summary>
+public interface Activateable {
+	void Activate();
+}

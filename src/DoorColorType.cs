@@ -1,0 +1,7 @@
+public enum DoorColorType {
+	ColorBlue,
+	ColorGreen,
+	ColorOrange,
+	ColorYellow,
+	ColorPurple
+}

@@ -1,0 +1,88 @@
+using UnityEngine;
+using System.Collections;
+
+/// <summary>
+/// Sits on the CameraContainer, a pivot at the tower's axis with the main camera as its child.
+/// While rotateCamera is set the container turns about its up axis to keep the player's side in
+/// view; the cinematics turn it to face a target and zoom the camera in and out.
+/// </summary>
+public class DynamicCamera : MonoBehaviour {
+
+	public bool rotateCamera;
+	public bool zoomedIn;
+
+	public float followSpeed = 2f;
+	public float zoomTime = 0.5f;
+	// The camera's distance to the pivot when zoomed in, as a part of its normal distance
+	public float zoomFactor = 0.5f;
+
+	private Transform player;
+	private Transform cam;
+	private Vector3 normalPosition;
+
+	void Awake() {
+		cam = Camera.main.transform;
+		normalPosition = cam.localPosition;
+	}
+
+	void Start() {
+		GameObject p = GameObject.FindGameObjectWithTag("Player");
+		if (p != null) {
+			player = p.transform;
+		}
+	}
+
+	void Update() {
+		if (rotateCamera && player != null) {
+			transform.rotation = Quaternion.Slerp(transform.rotation, Facing(player), followSpeed * Time.deltaTime);
+		}
+	}
+
+	// The container's rotation that puts the camera on the target's side of the tower
+	Quaternion Facing(Transform target) {
+		Vector3 toTarget = target.position - transform.position;
+		toTarget.y = 0;
+		if (toTarget.sqrMagnitude < 0.0001f) {
+			return transform.rotation;
+		}
+		return Quaternion.LookRotation(-toTarget, Vector3.up);
+	}
+
+	/// <summary>
+	/// Turns to face the target over time; with returnToPlayer it follows the player again after.
+	/// </summary>
+	public IEnumerator LookAt(Transform target, float time, bool returnToPlayer = false) {
+		rotateCamera = false;
+		Quaternion from = transform.rotation;
+		float startTime = Time.time;
+		while (Time.time - startTime < time) {
+			transform.rotation = Quaternion.Slerp(from, Facing(target), (Time.time - startTime) / time);
+			yield return null;
+		}
+		transform.rotation = Facing(target);
+		rotateCamera = returnToPlayer;
+	}
+
+	public IEnumerator Zoom(bool zoomIn) {
+		zoomedIn = zoomIn;
+		Vector3 from = cam.localPosition;
+		Vector3 to = zoomIn ? normalPosition * zoomFactor : normalPosition;
+		float startTime = Time.time;
+		while (Time.time - startTime < zoomTime) {
+			cam.localPosition = Vector3.Lerp(from, to, (Time.time - startTime) / zoomTime);
+			yield return null;
+		}
+		cam.localPosition = to;
+	}
+
+	public void SetLookAt(Transform target) {
+		rotateCamera = false;
+		transform.rotation = Facing(target);
+	}
+
+	public void SetZoom(bool zoomIn, bool followPlayer) {
+		zoomedIn = zoomIn;
+		cam.localPosition = zoomIn ? normalPosition * zoomFactor : normalPosition;
+		rotateCamera = followPlayer;
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Something the teleporters can carry from floor to floor.
+/// </summary>
+public class Teleportable : MonoBehaviour {
+}
