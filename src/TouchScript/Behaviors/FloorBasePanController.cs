@@ -51,6 +51,10 @@ namespace TouchScript.Behaviors {
 				panGesturer.PanStarted += HandlePanStarted;
 				panGesturer.PanCompleted += HandlePanCompleted;
 			}
+
+			if(flickGesture != null) {
+				flickGesture.Flicked += HandleFlicked;
+			}
 		}
 		
 		void OnDisable()
