@@ -24,9 +24,10 @@ public class TutorialManager : MonoBehaviour {
 		}
 	}
 
+	// ClickEvent hands over its messages in reverse order, so they are taken from the end.
 	public void UserPressedSomthing(TutorialMessage[] list) {
-		foreach (TutorialMessage message in list) {
-			messages.Enqueue(message);
+		for (int i = list.Length - 1; i >= 0; i--) {
+			messages.Enqueue(list[i]);
 		}
 		if (!writing) {
 			StartCoroutine(WriteMessages());
