@@ -58,7 +58,12 @@ public abstract class WirePart : MonoBehaviour, IFloorCallbacks
         if (!hasRecieved.Contains(endPoint))
         {
             hasRecieved.Add(endPoint);
-            endPoint.GetComponent<WirePart>().SendMessage(hasRecieved, gameObject);
+            // A colour door is an end without a part of its own, so nothing is passed on to it.
+            WirePart part = endPoint.GetComponent<WirePart>();
+            if (part != null)
+            {
+                part.SendMessage(hasRecieved, gameObject);
+            }
         }
         ActiveWireColor();
     }
@@ -77,39 +82,38 @@ public abstract class WirePart : MonoBehaviour, IFloorCallbacks
         wire.Add(gameObject);
         for (int i = 0; i < toVisit.Count; i++)
         {
-            foreach (WirePart next in toVisit[i].Touching())
+            foreach (GameObject next in toVisit[i].Touching())
             {
-                if (wire.Contains(next.gameObject))
+                if (wire.Contains(next))
                 {
                     continue;
                 }
-                wire.Add(next.gameObject);
-                if (next is Box)
+                wire.Add(next);
+                if (next.GetComponent<Box>() != null)
                 {
-                    toVisit.Add(next);
+                    toVisit.Add(next.GetComponent<Box>());
                 }
-                else if (validConnection(next.gameObject))
+                else if (validConnection(next))
                 {
-                    SendMessage(new List<GameObject>(), next.gameObject);
+                    SendMessage(new List<GameObject>(), next);
                 }
             }
         }
     }
 
-    // The parts on the WireBox layer whose colliders come within this part's search range
-    private List<WirePart> Touching()
+    // The objects on the WireBox layer whose colliders come within this part's search range
+    private List<GameObject> Touching()
     {
-        List<WirePart> found = new List<WirePart>();
+        List<GameObject> found = new List<GameObject>();
         float range = getSearchRange();
         foreach (BoxCollider box in GetComponents<BoxCollider>())
         {
             Vector3 halfSize = Vector3.Scale(box.size, transform.lossyScale) / 2 + new Vector3(range, range, range);
             foreach (Collider other in Physics.OverlapBox(transform.TransformPoint(box.center), halfSize, transform.rotation, LayerMask.GetMask("WireBox")))
             {
-                WirePart part = other.GetComponent<WirePart>();
-                if (part != null && part != this && !found.Contains(part))
+                if (other.gameObject != gameObject && !found.Contains(other.gameObject))
                 {
-                    found.Add(part);
+                    found.Add(other.gameObject);
                 }
             }
         }

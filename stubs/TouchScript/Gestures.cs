@@ -16,10 +16,10 @@ namespace TouchScript.Gestures
         protected Vector2 startPosition, previousPosition, currentPosition;
         protected float startTime;
 
-        /// <summary>The transform under the pointer when the press began this frame.</summary>
+        /// <summary>The transform under the pointer when the press began this frame (found again when gone, as after Engine.Reset).</summary>
         static Transform PressTarget()
         {
-            if (pressFrame != Time.frameCount)
+            if (pressFrame != Time.frameCount || pressTarget == null || pressTarget.gameObject == null)
             {
                 pressFrame = Time.frameCount;
                 pressTarget = null;
