@@ -141,6 +141,7 @@ public class CompanionController : MonoBehaviour
 
 	public void ClearQueue()
 	{
+		actions.Clear();
 	}
 
 	/// <summary>
