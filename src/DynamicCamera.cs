@@ -19,6 +19,7 @@ public class DynamicCamera : MonoBehaviour {
 	private Transform player;
 	private Transform cam;
 	private Vector3 normalPosition;
+	private Vector3 lastPlayerPosition;
 
 	void Awake() {
 		cam = Camera.main.transform;
@@ -35,6 +36,11 @@ public class DynamicCamera : MonoBehaviour {
 	void Update() {
 		if (rotateCamera && player != null) {
 			transform.rotation = Quaternion.Slerp(transform.rotation, Facing(player), followSpeed * Time.deltaTime);
+			// Once the player stands and the camera has caught up, the follow ends so camera pans stay
+			if (player.position == lastPlayerPosition && Quaternion.Angle(transform.rotation, Facing(player)) < 1f) {
+				rotateCamera = false;
+			}
+			lastPlayerPosition = player.position;
 		}
 	}
 

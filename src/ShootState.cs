@@ -68,7 +68,8 @@ public class ShootState : IEnemyState {
         if (!keepShooting && !enemy.isGuarding) {
             ToAlertState();
         }
-        // Runs on every Shoot call, hit or miss, so currentState is guardState when Shoot returns.
-        ToGuardState();
+        // A guard goes back to guarding after every Shoot call, hit or miss.
+        if (enemy.isGuarding)
+            ToGuardState();
     }
 }

@@ -19,7 +19,9 @@ namespace TouchScript.Gestures
         /// <summary>The transform under the pointer when the press began this frame.</summary>
         static Transform PressTarget()
         {
-            if (pressFrame != Time.frameCount)
+            // A target destroyed since (a new world after Engine.Reset starts its frames at 0 again)
+            // is looked up afresh.
+            if (pressFrame != Time.frameCount || pressTarget == null || pressTarget.gameObject == null)
             {
                 pressFrame = Time.frameCount;
                 pressTarget = null;

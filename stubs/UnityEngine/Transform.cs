@@ -27,6 +27,8 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
+            // As in the engine, an object cannot become a child of itself or of its own children.
+            for (Transform t = newParent; t != null; t = t.parentTransform) if (t == this) return;
             Vector3 pos = position;
             Quaternion rot = rotation;
             Vector3 scale = lossyScale;
