@@ -141,8 +141,8 @@ public class FloorTeleport : MonoBehaviour, IFloorCallbacks, Inputs {
 		teleportPossible = false;
 	}
 	public void FloorPanningStopped (NotificationCenter.Notification notif) {
-		// Re-enabled unconditionally, even if the last raycast had found no floor below.
-		teleportPossible = true;
+		// Re-enabled only if a floor is still found below after the turn.
+		CheckFloorBelow();
 	}
 
 	private IEnumerator TeleportPlayer(string teleportDirection) {

@@ -258,6 +258,8 @@ public class InputController : MonoBehaviour,Inputs {
 	}
 	
 	public void FloorPanningStopped(NotificationCenter.Notification notif) {
+		// The pan's release came while input was off, so the drag it began is ended here.
+		inputState = InputType.None;
 		enable();	
 	}
     #endregion

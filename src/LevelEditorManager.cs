@@ -52,17 +52,17 @@ public class LevelEditorManager : MonoBehaviour, Inputs {
 	}
 
 	/// <summary>
-	/// Only heights 3 to 5 change anything. For example, height 3 deactivates floors[2] to
+	/// Only heights 3 and 4 change anything. For example, height 3 deactivates floors[3] and
 	/// floors[4]. The list is then fetched again from Toolbox.
 	/// </summary>
 	public void PruneTower(int height) {
 		if (height <= 2 || height >= 6) return; // Outside paramterers
 
 		//Disable floors not included in tower
-		if (height <= 5) floors[4].SetActive(false);
-		if (height <= 4) floors[3].SetActive(false);
-		if (height <= 3) floors[2].SetActive(false);
-		if (height <= 2) floors[1].SetActive(false);
+		if (height < 5) floors[4].SetActive(false);
+		if (height < 4) floors[3].SetActive(false);
+		if (height < 3) floors[2].SetActive(false);
+		if (height < 2) floors[1].SetActive(false);
 
 		floors = Toolbox.GetFloors();
 	}
