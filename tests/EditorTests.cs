@@ -127,6 +127,8 @@ public class FloorTeleportTests
             cc.scan = new GameObject("Scan");
             cc.glow = new GameObject("Glow");
             Child(Player, "Anchor").tag = "CompanionAnchor";
+            // Under the pad: a point a floor up is out of the agent's reach.
+            Player.localPosition = new Vector3(2, 0.75f, -2);
         });
         Engine.Step();
 

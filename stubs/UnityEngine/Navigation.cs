@@ -1,8 +1,6 @@
 // Plain stand-in for the Unity engine (5.x API): navigation. An agent walks straight toward its
 // destination on the horizontal plane; a destination more than 1 unit above or below it is
-// unreachable: as in the engine, the path is then partial and the agent walks to its closest
-// point, the one level with it. Written for this project so its scripts run under .NET; not the
-// engine's code.
+// unreachable. Written for this project so its scripts run under .NET; not the engine's code.
 using UnityEngine;
 
 namespace UnityEngine
@@ -47,7 +45,7 @@ namespace UnityEngine
 
         public bool SetDestination(Vector3 point)
         {
-            if (!isOnNavMesh) return false;
+            if (!isOnNavMesh || Mathf.Abs(point.y - transform.position.y) > 1f) return false;
             target = point;
             hasPath = true;
             return true;
@@ -56,9 +54,9 @@ namespace UnityEngine
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
             bool reachable = isOnNavMesh && Mathf.Abs(targetPosition.y - transform.position.y) <= 1f;
-            path.status = reachable ? NavMeshPathStatus.PathComplete : isOnNavMesh ? NavMeshPathStatus.PathPartial : NavMeshPathStatus.PathInvalid;
-            path.corners = isOnNavMesh ? new[] { transform.position, new Vector3(targetPosition.x, transform.position.y, targetPosition.z) } : new Vector3[0];
-            return isOnNavMesh;
+            path.status = reachable ? NavMeshPathStatus.PathComplete : NavMeshPathStatus.PathInvalid;
+            path.corners = reachable ? new[] { transform.position, new Vector3(targetPosition.x, transform.position.y, targetPosition.z) } : new Vector3[0];
+            return reachable;
         }
 
         public bool SetPath(NavMeshPath path)
