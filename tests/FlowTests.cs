@@ -178,16 +178,20 @@ public class FlowTests
         Assert.Equal("LennonParent", lennon.transform.parent.name);
 
         TestLevel.Tap(pickup.position);
-        Engine.RunFor(6);
-        Assert.True(lennon.GetActivated() && lennon.glow.activeSelf && Posted("play_meeting_lennon") == 1);
-        Assert.Equal(Player.root, lennon.transform.parent);
-
-        TestLevel.Tap(new Vector3(-3, 0.1f, -4));
+        Engine.RunFor(2);
+        // A tap during the meeting (the zoomed camera sees floor 0 beside the pickup) is queued
+        // and walked once it is over.
+        Vector3 atPickup = Player.position;
+        TestLevel.Tap(new Vector3(4.5f, 0.1f, -3.5f));
+        Engine.RunFor(1);
+        Assert.Equal(atPickup, Player.position);
         var fire = Tagged<ParticleSystem>("BlueBackFire");
         bool lit = false;
-        for (int i = 0; i < 60; i++) { Engine.Step(); lit |= fire.startLifetime == 1f; }
-        Engine.RunFor(3);
+        for (int i = 0; i < 360; i++) { Engine.Step(); lit |= fire.startLifetime == 1f; }
+        Assert.True(lennon.GetActivated() && lennon.glow.activeSelf && Posted("play_meeting_lennon") == 1);
+        Assert.Equal(Player.root, lennon.transform.parent);
         Assert.True(lit && fire.startLifetime == 0f);
+        Assert.True(Near(Player, Add("Tapped", null, new Vector3(4.5f, 0.75f, -3.5f))));
         Assert.InRange(Vector3.Distance(lennon.transform.position, Player.position), 0f, 2f);
     }
 
