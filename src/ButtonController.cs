@@ -85,7 +85,7 @@ public class ButtonController : MonoBehaviour {
 	//Lerp while starting application
 	public IEnumerator LerpToButtonStart(int position) {
 		//wait till the right position is reached
-		while ((panel.anchoredPosition.y != position))
+		while (!Mathf.Approximately(panel.anchoredPosition.y, position))
 		{
 			LerpToButton(position);
 			yield return null;

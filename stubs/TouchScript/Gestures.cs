@@ -9,25 +9,17 @@ namespace TouchScript.Gestures
 {
     public abstract class Gesture : MonoBehaviour
     {
-        static int pressFrame = -1;
-        static Transform pressTarget;
-
         protected bool tracking;
         protected Vector2 startPosition, previousPosition, currentPosition;
         protected float startTime;
 
-        /// <summary>The transform under the pointer when the press began this frame.</summary>
+        /// <summary>The transform under the pointer.</summary>
         static Transform PressTarget()
         {
-            if (pressFrame != Time.frameCount)
-            {
-                pressFrame = Time.frameCount;
-                pressTarget = null;
-                Camera cam = Camera.main;
-                RaycastHit hit;
-                if (cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit)) pressTarget = hit.transform;
-            }
-            return pressTarget;
+            Camera cam = Camera.main;
+            RaycastHit hit;
+            if (cam != null && Physics.Raycast(cam.ScreenPointToRay(Input.mousePosition), out hit)) return hit.transform;
+            return null;
         }
 
         void Update()

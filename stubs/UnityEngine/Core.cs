@@ -160,7 +160,12 @@ namespace UnityEngine
         internal void Activated()
         {
             foreach (Component c in components.ToList())
-                if (c is Behaviour b) b.Wake();
+                if (c is Behaviour b)
+                {
+                    // OnEnable comes again each time an awoken behaviour's object becomes active.
+                    if (b.awoken) { if (b.enabled && !b.destroyed) b.Send("OnEnable"); }
+                    else b.Wake();
+                }
         }
 
         internal void Deactivated()

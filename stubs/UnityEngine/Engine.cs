@@ -77,7 +77,11 @@ namespace UnityEngine
         /// <summary>A fresh world for the next test: objects, time, input, prefs and scenes.</summary>
         public static void Reset()
         {
-            foreach (GameObject go in objects.ToList()) go.destroyed = true;
+            foreach (GameObject go in objects.ToList())
+            {
+                go.destroyed = true;
+                foreach (Component c in go.components) c.destroyed = true;
+            }
             objects.Clear();
             scenes.Clear();
             destroyQueue.Clear();
