@@ -48,6 +48,7 @@ public class FloorTeleport : MonoBehaviour, IFloorCallbacks, Inputs {
 		}
 
 		fm = GameObject.FindGameObjectWithTag("FloorManager").GetComponent<FloorManager>();
+		fm.Subscribe(this);
 		inputController = GameObject.FindGameObjectWithTag("InputController").GetComponent<InputController>();
 		inputController.Subscribe(this, LayerMask.GetMask("Module"));
 		floor = GetComponentInParent<FloorController>();
