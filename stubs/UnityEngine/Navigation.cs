@@ -22,7 +22,6 @@ namespace UnityEngine
         public float speed = 3.5f;
         public float stoppingDistance;
         public ObstacleAvoidanceType obstacleAvoidanceType = ObstacleAvoidanceType.HighQualityObstacleAvoidance;
-        public bool updateRotation = true;
         Vector3 target;
         bool hasPath, stopped;
 
@@ -87,7 +86,7 @@ namespace UnityEngine
             Vector3 move = toTarget.normalized * step;
             transform.position += move;
             if (Time.deltaTime > 0f) velocity = move / Time.deltaTime;
-            if (updateRotation) transform.rotation = Quaternion.LookRotation(toTarget.normalized, Vector3.up);
+            transform.rotation = Quaternion.LookRotation(toTarget.normalized, Vector3.up);
         }
     }
 }

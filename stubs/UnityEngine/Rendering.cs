@@ -105,8 +105,6 @@ namespace UnityEngine
         public float GetFloat(string name) { return parameters.TryGetValue(name, out object v) && v is float f ? f : 0f; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out object v) && v is int i ? i : 0; }
         public void SetTrigger(string name) { parameters[name] = true; }
         public void ResetTrigger(string name) { parameters[name] = false; }
 
@@ -124,14 +122,12 @@ namespace UnityEngine
     {
         public float startLifetime = 5f;
         public float startSize = 1f;
-        public bool playOnAwake = true;
         bool playing = true;
 
         /// <summary>Host: particles emitted by Emit calls, in all.</summary>
         public int EmittedCount { get; private set; }
 
         public bool isPlaying { get { return playing; } }
-        public bool isStopped { get { return !playing; } }
         public void Play() { playing = true; }
         public void Stop() { playing = false; }
         public void Emit(int count) { EmittedCount += count; }
@@ -140,7 +136,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
 
         public static Camera main
         {

@@ -29,7 +29,6 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public SpriteState spriteState;
-        public Image image { get { return GetComponent<Image>(); } }
     }
 
     public class Button : Selectable { }
