@@ -36,7 +36,8 @@ public class DynamicCamera : MonoBehaviour {
 	void Update() {
 		if (rotateCamera && player != null) {
 			transform.rotation = Quaternion.Slerp(transform.rotation, Facing(player), followSpeed * Time.deltaTime);
-			// Once the player stands and the camera has caught up, the follow ends so camera pans stay
+			// Once the player stands and the camera has caught up, the follow ends, so a camera pan
+			// afterwards is not undone
 			if (player.position == lastPlayerPosition && Quaternion.Angle(transform.rotation, Facing(player)) < 1f) {
 				rotateCamera = false;
 			}
