@@ -171,6 +171,34 @@ public class FloorTeleportTests
         Assert.Equal(0.75f, Player.position.y, 1);
         Assert.DoesNotContain(AkSoundEngine.PostedEvents, e => e.name == "Play_FloorTeleport");
     }
+
+    [Fact]
+    public void TurnThatTakesTheFloorFromUnderAPadStopsIt()
+    {
+        Engine.Reset();
+        Vector3 pad = Vector3.zero;
+        TestLevel.Load(() =>
+        {
+            pad = Pad(1);
+            Player.SetParent(Floor(1), false);
+            Player.localPosition = new Vector3(0, 0.75f, -3);
+            // Floor 0 is solid only on the side under the pad.
+            Transform slab = Floor(0).Find("RenderedFloor");
+            slab.GetComponent<BoxCollider>().size = new Vector3(5, 0.2f, 10);
+            slab.localPosition = new Vector3(2.5f, 0, 0);
+        });
+        Engine.Step();
+        FloorManager fm = GameObject.FindGameObjectWithTag("FloorManager").GetComponent<FloorManager>();
+        fm.RotateFloor(0, true);
+        Engine.RunFor(2);
+        fm.RotateFloor(0, true);
+        Engine.RunFor(2);
+
+        TestLevel.Tap(pad);
+        Engine.RunFor(3);
+        Assert.Equal(1, Player.GetComponent<PlayerController>().GetFloorNumber());
+        Assert.DoesNotContain(AkSoundEngine.PostedEvents, e => e.name == "Play_FloorTeleport");
+    }
 }
 
 /// <summary>Job 25: triggers and pickups the player walks into.</summary>

@@ -169,7 +169,7 @@ public class PlayingTests
     {
         Load(() =>
         {
-            var bottom = new GameObject("Base", typeof(BoxCollider), typeof(SimplePanGesture), typeof(FloorBasePanController));
+            var bottom = new GameObject("Base", typeof(BoxCollider), typeof(SimplePanGesture), typeof(TouchScript.Gestures.FlickGesture), typeof(FloorBasePanController));
             bottom.transform.position = new Vector3(0, -1, 0);
             bottom.GetComponent<BoxCollider>().size = new Vector3(14, 1, 14);
         });
@@ -179,5 +179,12 @@ public class PlayingTests
 
         Assert.InRange(Quaternion.Angle(container.rotation, Quaternion.identity), 80f, 90f);
         Assert.True(Posted("Play_Camera_Rotation") && Posted("Stop_Camera_Rotation"));
+
+        // A flick on the base (its pan gesture off) turns the camera a further quarter.
+        GameObject.Find("Base").GetComponent<SimplePanGesture>().enabled = false;
+        Quaternion before = container.rotation;
+        TestLevel.Flick(new Vector3(0, -1, -7), 120);
+        Engine.RunFor(1);
+        Assert.InRange(Quaternion.Angle(container.rotation, before), 85f, 100f);
     }
 }
