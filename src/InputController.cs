@@ -76,6 +76,8 @@ public class InputController : MonoBehaviour,Inputs {
 
     public void enable() {
         isDisabled = false;
+        // A press taken while input was off had its release skipped, so its gesture ends here.
+        inputState = InputType.None;
     }
 
     public void disable() {
@@ -258,8 +260,6 @@ public class InputController : MonoBehaviour,Inputs {
 	}
 	
 	public void FloorPanningStopped(NotificationCenter.Notification notif) {
-		// The pan's release came while input was off, so the drag it began is ended here.
-		inputState = InputType.None;
 		enable();	
 	}
     #endregion

@@ -113,7 +113,7 @@ public class LevelPickerScroller : MonoBehaviour
 	private void HandlePanCompleted(object sender, System.EventArgs e)
 	{
 		//if we are "off-screen" into the planets, don't make the level picker animation back up
-		if (transform.localPosition.y > 100){
+		if (localPositionToGO.y > 100){
 			// Above 100 the view is among the planets and may rest there, up to 120 + 7*15 = 225.
 			int planetCount = 7;
 
@@ -121,12 +121,12 @@ public class LevelPickerScroller : MonoBehaviour
 			float planetZero = 120f;
 			float lastPlanetDistance = (planetZero + planetCount*extraPlanetDistance);
 
-			if (transform.localPosition.y > lastPlanetDistance)
+			if (localPositionToGO.y > lastPlanetDistance)
 				 	localPositionToGO.y = lastPlanetDistance;
 		}
-		else if(transform.localPosition.y > 0) {
+		else if(localPositionToGO.y > 0) {
 			localPositionToGO.y = 0;
-		} else if(transform.localPosition.y < lastModulePosition) { 
+		} else if(localPositionToGO.y < lastModulePosition) { 
 			localPositionToGO.y = lastModulePosition;
 		}
 	}

@@ -134,6 +134,7 @@ public class Prisoner: MonoBehaviour, Inputs  {
 				yield return StartCoroutine (dcam.Zoom(false));
 				bCinematicHasPlayed = true;
 			}
+			door.RescuePrisoner ();
 		}
 		else {
 			am.TriggerEvent ("Play_Error_Rotation");
@@ -142,8 +143,6 @@ public class Prisoner: MonoBehaviour, Inputs  {
 			}
 		}
 
-		// Runs on both success and failure, so the exit door is told after any attempt.
-		door.RescuePrisoner ();
 		yield return null;
 	}
 

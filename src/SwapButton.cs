@@ -43,10 +43,11 @@ public class SwapButton : WirePart, IFloorCallbacks, Inputs
 
         // Only ColorWallTeleport endpoints are recorded, and each only once, so a gate reached by
         // several wire paths is toggled a single time per press.
-        if (endPoint.GetComponent<ColorWallTeleport>() != null && !connectedTo.Contains(endPoint))
+        if (endPoint.GetComponent<ColorWallTeleport>() != null)
         {
             gotMessage = true;
-            connectedTo.Add(endPoint);
+            if (!connectedTo.Contains(endPoint))
+                connectedTo.Add(endPoint);
         }
     }
 

@@ -273,9 +273,9 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
 			if (teletry != null && telego.GetComponent<Teleport>().floorNum == player.GetComponent<PlayerController>().GetFloorNumber())
 			{
 				teletry.TeleportToWalk (transform.parent.gameObject);
+				return true;
 			}
 		}
-		// Always returns false, whether or not a teleport was started.
 		return false;
 		
 	}

@@ -158,16 +158,18 @@ public class EnemyTests
         Assert.Equal(180f, e.parentLAZER.transform.localEulerAngles.y, 0);
     }
 
-    // Job 22: the agent rests while the enemy's own floor turns.
+    // Job 22: the agent rests while the enemy's own floor turns, then the patrol goes on.
     [Fact]
-    public void EnemyAgentIsOffWhileItsFloorTurns()
+    public void EnemyAgentIsOffWhileItsFloorTurnsThenPatrolsOn()
     {
         StatePatternEnemy e = null;
+        var points = new List<Transform>();
         TestLevel.Load(() =>
         {
             Floor(1).gameObject.AddComponent<SimplePanGesture>();
             e = Enemy("EnemyCatch1", 1, -3, -2, 0);
-            Waypoint("Wa1", 1, -3, 3);
+            points.Add(Waypoint("Wa1", 1, -3, 3));
+            points.Add(Waypoint("Wa2", 1, 3, 3));
         });
         Engine.Step();
         NavMeshAgent agent = e.parentLAZER.GetComponent<NavMeshAgent>();
@@ -176,6 +178,16 @@ public class EnemyTests
         Engine.RunFor(2);
         Assert.True(agent.enabled);
         Assert.Equal(270f, Floor(1).localEulerAngles.y, 0);
+
+        var reached = new HashSet<string>();
+        for (int i = 0; i < 900; i++)
+        {
+            Engine.Step();
+            foreach (Transform w in points)
+                if (Vector3.Distance(Flat(w), Flat(e.parentLAZER.transform)) < 0.2f)
+                    reached.Add(w.name);
+        }
+        Assert.Equal(2, reached.Count);
     }
 
     static void FadeImage()

@@ -142,10 +142,14 @@ public class FlowTests
         ParticleSystem sparks = door.GetComponentInChildren<ParticleSystem>();
         Engine.Step(5);
         Assert.True(ic.isDisabled && doorAnim.GetBool("open") && sparks.isPlaying);
+        TestLevel.Tap(V(0, 0)); // ignored while input is off
 
         Engine.RunFor(6);
         Assert.True(Near(Player, door.transform.Find("InteractionPoint")) && Near(GameObject.Find("Companion").transform, door.transform.Find("LennonExit")));
         Assert.False(doorAnim.GetBool("open") || sparks.isPlaying || ic.isDisabled || Tagged<DynamicCamera>("CameraContainer").zoomedIn);
+        TestLevel.Tap(new Vector3(3, 0.1f, -3));
+        Engine.RunFor(3);
+        Assert.True(Near(Player, Add("Spot", null, V(3, -3)), 0.3f));
     }
 
     [Fact]
@@ -296,6 +300,7 @@ public class FlowTests
         TestLevel.Tap(prisoner.position);
         for (int i = 0; i < 600 && Posted("Play_Error_Rotation") == 0; i++) Engine.Step();
         Assert.Equal("Lennon must hack it", subtitle.text); // shown with the error sound
+        Assert.Equal(0, Posted("Play_RescueIcon")); // the exit door counts no prisoner
     }
 
     static Dumbledoors Exit(int maxPrisoners, Action extra)

@@ -271,7 +271,7 @@ public class MenusTests
         pan(-100, 30);
         Assert.InRange(P("Tower").localPosition.y, -70f, -55f);
         Assert.True(P("Planet").position.y < 199);
-        pan(-120, 4);
+        pan(-160, 40); // released while the list still moves
         Assert.Equal(-117f, P("Tower").localPosition.y, 1);
         pan(1000, 90);
         Assert.Equal(225f, P("Tower").localPosition.y, 1);

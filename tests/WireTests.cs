@@ -68,9 +68,9 @@ public class WireTests
         cc.glow = Child(c, "glow", Vector3.zero);
     }
 
-    static GameObject Teleporter(int floor)
+    static GameObject Teleporter(int floor, float x = 2)
     {
-        GameObject t = Part("Teleport", floor, new Vector3(2, 1, -4), new Vector3(1, 2, 0.3f));
+        GameObject t = Part("Teleport", floor, new Vector3(x, 1, -4), new Vector3(1, 2, 0.3f));
         GameObject mesh = Child(t, "MeshParent", Vector3.zero, typeof(MeshRenderer));
         mesh.GetComponent<Renderer>().material = new Material("TeleportBlue");
         Child(mesh, "ParticleBlue", Vector3.zero, typeof(ParticleSystem));
@@ -141,6 +141,27 @@ public class WireTests
         Assert.True(Posted("Play_Error_Rotation"));
         Assert.False(Posted("Play_TeleportWall"));
         Assert.Equal("Floor0", Player.transform.parent.name);
+    }
+
+    [Fact]
+    public void MirrorTappedOnAnotherFloorMakesOneTrip()
+    {
+        GameObject high = null;
+        Load(() =>
+        {
+            Companion();
+            Teleporter(0);
+            high = Teleporter(1);
+            Teleporter(1, -2);
+            Riser(2.5f);
+            Box(1, new Vector3(0, 1, -4), new Vector3(3, 0.2f, 0.2f));
+            Player.transform.localPosition = new Vector3(2, 0.75f, -3);
+        });
+        TestLevel.Tap(high.transform.Find("Mirror").position);
+        Engine.RunFor(12);
+
+        Assert.Equal(1, AkSoundEngine.PostedEvents.Count(e => e.name == "Play_TeleportWall"));
+        Assert.True(Vector3.Distance(high.transform.Find("InteractionPoint").position, Player.transform.position) < 0.2f);
     }
 
     /// <summary>A computer on floor 0 wired by a riser to a force field door on floor 1.</summary>
@@ -284,6 +305,9 @@ public class WireTests
         Turn();
         Assert.Empty(swap.connectedTo);
         Turn(-0.55f);
+        Assert.Equal(2, swap.connectedTo.Count);
+        // A turn that ends where it began finds the same doors again.
+        Turn(0.1f);
         Assert.Equal(2, swap.connectedTo.Count);
     }
 }

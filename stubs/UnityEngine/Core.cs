@@ -456,7 +456,7 @@ namespace UnityEngine
             if (done) return false;
             if (waitFor is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame || Time.frameCount <= yieldedFrame) return false;
-            if (waitFor is WaitForSeconds) return Time.time >= resumeAt;
+            if (waitFor is WaitForSeconds) return Time.time >= resumeAt - 1e-5f;
             if (waitFor is Coroutine c) return c.done;
             return true;
         }

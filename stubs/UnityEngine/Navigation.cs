@@ -31,7 +31,11 @@ namespace UnityEngine
 
         public float remainingDistance
         {
-            get { return hasPath ? Flat(target - transform.position).magnitude : 0f; }
+            get
+            {
+                float left = hasPath ? Flat(target - transform.position).magnitude : 0f;
+                return left <= Mathf.Max(stoppingDistance, 1e-4f) ? 0f : left;
+            }
         }
 
         public Vector3 destination
