@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections;
+using TouchScript.Behaviors;
 
 /// <summary>
 /// Sits on the CameraContainer, a pivot at the tower's axis with the main camera as its child.
@@ -17,6 +18,8 @@ public class DynamicCamera : MonoBehaviour {
 	public float zoomFactor = 0.5f;
 
 	private Transform player;
+	private NavMeshAgent playerAgent;
+	private FloorBasePanController basePan;
 	private Transform cam;
 	private Vector3 normalPosition;
 	private Vector3 lastPlayerPosition;
@@ -30,18 +33,30 @@ public class DynamicCamera : MonoBehaviour {
 		GameObject p = GameObject.FindGameObjectWithTag("Player");
 		if (p != null) {
 			player = p.transform;
+			playerAgent = p.GetComponent<NavMeshAgent>();
 		}
+		basePan = FindObjectOfType<FloorBasePanController>();
 	}
 
 	void Update() {
 		if (rotateCamera && player != null) {
-			transform.rotation = Quaternion.Slerp(transform.rotation, Facing(player), followSpeed * Time.deltaTime);
-			// Once the player stands and the camera has caught up, the follow ends, so a camera pan
-			// afterwards is not undone
-			if (player.position == lastPlayerPosition && Quaternion.Angle(transform.rotation, Facing(player)) < 1f) {
+			TurnTo(Quaternion.Slerp(transform.rotation, Facing(player), followSpeed * Time.deltaTime));
+			// Once the player has arrived and stands, and the camera has caught up, the follow ends,
+			// so a camera pan afterwards is not undone
+			bool arrived = !playerAgent.isActiveAndEnabled || (!playerAgent.pathPending && playerAgent.remainingDistance <= playerAgent.stoppingDistance);
+			if (arrived && player.position == lastPlayerPosition && Quaternion.Angle(transform.rotation, Facing(player)) < 1f) {
 				rotateCamera = false;
 			}
 			lastPlayerPosition = player.position;
+		}
+	}
+
+	// The base's pan controller turns the same container, so it takes this turn as its own and
+	// neither undoes the other
+	void TurnTo(Quaternion rotation) {
+		transform.rotation = rotation;
+		if (basePan != null) {
+			basePan.localRotationToGo = basePan.lastLocalRotation = transform.localRotation;
 		}
 	}
 
@@ -63,10 +78,10 @@ public class DynamicCamera : MonoBehaviour {
 		Quaternion from = transform.rotation;
 		float startTime = Time.time;
 		while (Time.time - startTime < time) {
-			transform.rotation = Quaternion.Slerp(from, Facing(target), (Time.time - startTime) / time);
+			TurnTo(Quaternion.Slerp(from, Facing(target), (Time.time - startTime) / time));
 			yield return null;
 		}
-		transform.rotation = Facing(target);
+		TurnTo(Facing(target));
 		rotateCamera = returnToPlayer;
 	}
 
@@ -84,7 +99,7 @@ public class DynamicCamera : MonoBehaviour {
 
 	public void SetLookAt(Transform target) {
 		rotateCamera = false;
-		transform.rotation = Facing(target);
+		TurnTo(Facing(target));
 	}
 
 	public void SetZoom(bool zoomIn, bool followPlayer) {

@@ -225,16 +225,31 @@ public class EnemyTests
         Assert.Equal("Level001", Application.loadedLevelName);
     }
 
-    // Job 26: a walk turns the camera round to the player's side of the tower.
+    // Job 26: a walk turns the camera round to the player's side of the tower; a pan on the base
+    // turns it on from there.
     [Fact]
-    public void WalkTurnsTheCameraToThePlayersSide()
+    public void WalkTurnsTheCameraToThePlayersSideThenBasePanTurnsIt()
     {
-        TestLevel.Load();
+        TestLevel.Load(() =>
+        {
+            var floorBase = new GameObject("Base", typeof(BoxCollider), typeof(SimplePanGesture), typeof(FloorBasePanController));
+            floorBase.GetComponent<BoxCollider>().size = new Vector3(14, 1, 14);
+            floorBase.transform.position = new Vector3(0, -1, 0);
+        });
         Engine.Step();
         TestLevel.Tap(new Vector3(4, 0.1f, 0));
         Engine.RunFor(4);
 
         Assert.True(Camera.main.transform.position.x > 12f);
+        // The next walk begins with the camera caught up.
+        TestLevel.Tap(new Vector3(0, 0.1f, 4));
+        Engine.RunFor(4);
+        Assert.True(Camera.main.transform.position.z > 12f);
+
+        Quaternion before = Container.rotation;
+        TestLevel.Drag(new Vector3(0, -1, 7), new Vector2(200, 0), 30);
+        Engine.RunFor(1);
+        Assert.InRange(Quaternion.Angle(Container.rotation, before), 80f, 100f);
     }
 
     // Job 26: the glove's cinematic zooms in and back out; a camera pan is refused while zoomed in.
