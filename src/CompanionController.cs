@@ -206,7 +206,7 @@ public class CompanionController : MonoBehaviour
             transform.position = Vector3.Lerp(transform.position, movePoint, Toolbox.TimeClamped(startTime, time) / time);
             yield return null;
         }
-		transform.position = moveTo.position;
+		transform.position = movePoint;
 		anim.SetFloat("velocity", 0.0f);
 		yield return null;
 	}

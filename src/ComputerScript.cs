@@ -76,12 +76,12 @@ public class ComputerScript : WirePart, IFloorCallbacks, Inputs
 
     public IEnumerator ActiveComputer()
     {
-        companionController.MoveTo(lennonPoint.position, null);
+        if (companionController != null) companionController.MoveTo(lennonPoint.position, null);
         yield return StartCoroutine(Toolbox.PlayerLookAt(player.transform, this.transform));
 
         // Success needs at least one connected door and an activated companion. Otherwise the
         // error sound and failure subtitles play.
-        if (connectedTo.Count > 0 && companionController.GetActivated())
+        if (connectedTo.Count > 0 && companionController != null && companionController.GetActivated())
         {
 			if(GetComponent<ClickEvent>() != null)
 			{

@@ -21,6 +21,7 @@ public class DrawPhysicsLine : MonoBehaviour
 
 	public LineRenderer InstantiateLineRenderer() 
 	{
+		Destroy(lr.material);  //Drop the previous path's material
 		lr.material = new Material (Shader.Find("Diffuse"));  //Use diffuse shader
 		lr.SetWidth(0.1f, 0.1f);              //Thickness of the line
 		lr.SetColors(Color.black, Color.black);  //Set color of line

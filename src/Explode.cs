@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 public class Explode : MonoBehaviour {
 
@@ -38,7 +39,8 @@ public class Explode : MonoBehaviour {
 	{
 		List<Rigidbody> pieces = new List<Rigidbody>();
 
-		foreach(Transform child in parent)
+		// A copy of the child list, as each child leaves the parent inside the loop.
+		foreach(Transform child in parent.Cast<Transform>().ToList())
 		{
 			TearApart(child);
 			child.gameObject.AddComponent<Rigidbody>();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Guard state: stands still, waits lookingTime seconds, then turns parentLAZER 180 degrees and
-/// starts waiting again. A sighting by a shooting enemy switches to the shoot state.
+/// starts waiting again. A sighting switches a shooting enemy to the shoot state, any other to chase.
 /// </summary>
 public class GuardState : IEnemyState {
     private readonly StatePatternEnemy enemy;
@@ -68,7 +68,7 @@ public class GuardState : IEnemyState {
         Debug.Log("Enemy: Can't transition to this state");
     }
     public void ToChaseState() {
-        Debug.Log("Enemy: Can't transition to this state");
+        enemy.currentState = enemy.chaseState;
     }
     public void ToShootState() {
         enemy.currentState = enemy.shootState;

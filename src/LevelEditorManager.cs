@@ -52,11 +52,11 @@ public class LevelEditorManager : MonoBehaviour, Inputs {
 	}
 
 	/// <summary>
-	/// Only heights 3 and 4 change anything. For example, height 3 deactivates floors[3] and
+	/// Only heights 1 to 4 change anything. For example, height 3 deactivates floors[3] and
 	/// floors[4]. The list is then fetched again from Toolbox.
 	/// </summary>
 	public void PruneTower(int height) {
-		if (height <= 2 || height >= 6) return; // Outside paramterers
+		if (height <= 0 || height >= 6) return; // Outside paramterers
 
 		//Disable floors not included in tower
 		if (height < 5) floors[4].SetActive(false);

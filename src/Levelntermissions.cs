@@ -145,7 +145,7 @@ public class Levelntermissions : MonoBehaviour {
 		pSystems[1].Stop();
 
 		// Move Companion to Entrance point
-		if (companionController != null && !bLennonPickupAvailable) {
+		if (companionController != null && !bLennonPickupAvailable && companionController.GetActivated()) {
 			StartCoroutine(CompanionEnterPrison());
 		}
 
@@ -157,10 +157,10 @@ public class Levelntermissions : MonoBehaviour {
 
 		yield return StartCoroutine(Toolbox.PlayerMoveTo(player.transform, interactionPoint, 1.0f));
 		
-		// Close Door if Companion is here
-		if (companionController != null || !bLennonPickupAvailable) {
+		// Close Door unless the companion walks in; CompanionEnterPrison closes it after the companion
+		if (companionController == null || bLennonPickupAvailable) {
 			doorAnimation.SetBool("open", false);
-		}else if(companionController != null && companionController.GetActivated()) {
+		}else if(companionController != null && !companionController.GetActivated()) {
 			doorAnimation.SetBool("open", false);
 		}
 

@@ -124,11 +124,13 @@ public class PatrolState : IEnemyState
                     PointPatrol();
 
                 Vector3 targetRot = (enemy.wayPoints[enemy.nextWayPoint].position - enemy.navmeshAgent.transform.position);
-                // eulerAngles.y lies in [0,360) and the cast truncates, so any y below 1 (e.g.
-                // 0.7) falls back to a fixed 90-degree turn whose sign follows clockWise.
+                // newRot is the turn from the current heading, the short way round. eulerAngles.y
+                // lies in [0,360) and the cast truncates, so a heading below 1 (e.g. 0.7) falls back
+                // to a fixed 90-degree turn whose sign follows clockWise.
                 if ((int)Quaternion.LookRotation(targetRot).eulerAngles.y != 0)
                 {
-                    newRot = Quaternion.LookRotation(targetRot).eulerAngles; //rotation for the navmesh
+                    newRot = Quaternion.LookRotation(targetRot).eulerAngles - enemy.navmeshAgent.transform.eulerAngles; //rotation for the navmesh
+                    newRot.y = (newRot.y + 540f) % 360f - 180f;
                 }
                 else if (enemy.clockWise)
                 {
@@ -153,7 +155,7 @@ public class PatrolState : IEnemyState
             enemy.particle.Stop();
         }
     }
-    private void PointPatrol()
+    private void PointPatrol(int tries = 0)
     {
         // Point patrol goes back and forth: the last index flips to descending and index 0 flips
         // to ascending. With 3 waypoints the order is 0,1,2,1,0,1...
@@ -176,10 +178,11 @@ public class PatrolState : IEnemyState
             else
                 enemy.nextWayPoint = (enemy.nextWayPoint - 1) % enemy.wayPoints.Length;
 
-            // An unreachable waypoint is skipped by stepping again in the current direction.
-            if (!isDestinationReachable(enemy.wayPoints[enemy.nextWayPoint].position))
+            // An unreachable waypoint is skipped by stepping again in the current direction, until
+            // a back-and-forth round has tried every waypoint.
+            if (tries < 2 * enemy.wayPoints.Length && !isDestinationReachable(enemy.wayPoints[enemy.nextWayPoint].position))
             {
-                PointPatrol();
+                PointPatrol(tries + 1);
             }
         }
     }
@@ -187,7 +190,7 @@ public class PatrolState : IEnemyState
     /// Circular patrol wraps at both ends. Counter-clockwise from index 0 goes to Length-1, so with
     /// 4 waypoints 0 is followed by 3.
     /// </summary>
-    private void CirkularPatrol()
+    private void CirkularPatrol(int tries = 0)
     {
         if (enemy.clockWise)
         {
@@ -201,10 +204,11 @@ public class PatrolState : IEnemyState
                 enemy.nextWayPoint = (enemy.nextWayPoint - 1) % enemy.wayPoints.Length;
         }
 
-        // Only non-shooting enemies skip unreachable waypoints; shooters keep them.
-        if (!enemy.canShoot && !isDestinationReachable(enemy.wayPoints[enemy.nextWayPoint].position))
+        // Only non-shooting enemies skip unreachable waypoints, each tried once a round; shooters
+        // keep them.
+        if (!enemy.canShoot && tries < enemy.wayPoints.Length && !isDestinationReachable(enemy.wayPoints[enemy.nextWayPoint].position))
         {
-            CirkularPatrol();
+            CirkularPatrol(tries + 1);
         }
 
     }
@@ -214,7 +218,9 @@ public class PatrolState : IEnemyState
         if (enemy.navmeshAgent.enabled)
         {
 
-            if (Mathf.Abs(enemy.navmeshAgent.transform.eulerAngles.y - (newRot.y + oldRot.y)) < 0.1f)
+            // The turn runs until the heading reaches oldRot + newRot, compared rounded and modulo
+            // 360 as the engine reports eulerAngles.y in [0,360).
+            if (Mathf.Abs(Mathf.Round(enemy.navmeshAgent.transform.eulerAngles.y) - Mathf.Round(newRot.y + oldRot.y)) % 360f > 0.1f)
             {
                 timeSpentRotating = Time.deltaTime + timeSpentRotating;
 

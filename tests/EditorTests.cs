@@ -88,6 +88,12 @@ public class LevelEditorTests
         Assert.Equal("TeleportNorth", Slot(1, "North", 2).GetChild(0).name);
         Assert.Equal("WireVertical", Slot(2, "West", 4).GetChild(0).name);
         Assert.Equal(0, Slot(0, "East", 1).childCount);
+
+        // A tower saved with two floors plays with two.
+        PlayerPrefs.SetString("EditorLevel", "F" + empty + "F" + empty);
+        Engine.LoadScene("LevelEditorPlaymode");
+        Engine.Step();
+        Assert.Equal(2, Toolbox.GetFloors().Count);
     }
 }
 
@@ -325,8 +331,10 @@ public class AmbientTests
         Assert.Equal(0.25f, marker.position.y, 2);
         Assert.Equal(30f, marker.localEulerAngles.y, 1);
 
+        Transform left = cables.FindChild("Cable/Left");
         Engine.RunFor(5);
         Assert.Null(right.parent);
+        Assert.Null(left.parent);
         Assert.Null(cables.FindChild("Cable"));
         Vector3 before = right.position;
         Engine.Step(10);

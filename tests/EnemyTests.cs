@@ -76,7 +76,7 @@ public class EnemyTests
             e = Enemy("EnemyCatch1", 1, -3, -2, 0);
         });
         var seen = new List<string>();
-        for (int i = 0; i < 600; i++)
+        for (int i = 0; i < 800; i++)
         {
             Engine.Step();
             foreach (Transform w in points)
@@ -84,6 +84,43 @@ public class EnemyTests
                     seen.Add(w.name);
         }
         Assert.Equal(new[] { "Wc1", "Wa2", "Wb3", "Wa2", "Wc1" }, seen.GetRange(0, 5));
+    }
+
+    // Job 22: at a waypoint the enemy stands and turns the short way toward the next, then walks on.
+    [Fact]
+    public void EnemyTurnsTowardTheNextWaypointBeforeWalkingOn()
+    {
+        StatePatternEnemy e = null;
+        TestLevel.Load(() =>
+        {
+            e = Enemy("EnemyCatch1", 1, 3, -3, 0);
+            Waypoint("Wa1", 1, 3, -3);
+            Waypoint("Wa2", 1, -3, -3);
+        });
+        Transform t = e.parentLAZER.transform;
+        Engine.RunFor(0.5f);
+        Assert.InRange(t.eulerAngles.y, 300f, 330f);
+        Assert.Equal(3f, t.position.x, 2);
+        Engine.RunFor(1);
+        Assert.Equal(270f, t.eulerAngles.y, 0);
+        Assert.True(t.position.x < 2.5f);
+    }
+
+    // Job 22: a waypoint out of reach (a level up) leaves a back-and-forth and a round patroller on patrol.
+    [Fact]
+    public void EnemiesWithNoReachableWaypointKeepPatrolling()
+    {
+        StatePatternEnemy back = null, round = null;
+        TestLevel.Load(() =>
+        {
+            back = Enemy("EnemyCatch1", 1, -3, -2, 0);
+            round = Enemy("EnemyCatch2", 1, 3, -2, 0);
+            back.cirkularPatrol = false;
+            Waypoint("Wa1", 1, 0, 3).localPosition += Vector3.up * 2;
+        });
+        Engine.RunFor(1);
+        Assert.Same(back.patrolState, back.currentState);
+        Assert.Same(round.patrolState, round.currentState);
     }
 
     // Job 22: sight of the player starts a chase that ends in the catch.

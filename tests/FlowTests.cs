@@ -143,8 +143,10 @@ public class FlowTests
         Engine.Step(5);
         Assert.True(ic.isDisabled && doorAnim.GetBool("open") && sparks.isPlaying);
         TestLevel.Tap(V(0, 0)); // ignored while input is off
+        Engine.RunFor(2.5f);
+        Assert.True(doorAnim.GetBool("open")); // the player is in, the companion still walking
 
-        Engine.RunFor(6);
+        Engine.RunFor(3.5f);
         Assert.True(Near(Player, door.transform.Find("InteractionPoint")) && Near(GameObject.Find("Companion").transform, door.transform.Find("LennonExit")));
         Assert.False(doorAnim.GetBool("open") || sparks.isPlaying || ic.isDisabled || Tagged<DynamicCamera>("CameraContainer").zoomedIn);
         TestLevel.Tap(new Vector3(3, 0.1f, -3));

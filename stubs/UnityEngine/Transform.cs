@@ -58,7 +58,9 @@ namespace UnityEngine
 
         public Transform GetChild(int index) { return children[index]; }
 
-        public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+        // As in the engine, enumeration reads the live child list by index, so a child moved out
+        // while enumerating shifts the next one into its place.
+        public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
         public Transform FindChild(string name) { return Find(name); }
 
