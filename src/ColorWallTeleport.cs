@@ -230,9 +230,9 @@ public class ColorWallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
         float turnTime = 0.5f;
         // Stops within 1 degree; the Slerp fraction grows from 0 to 1 over 0.5 s, so the turn ends
         // in about that time.
-        while (Quaternion.Angle(playerController.transform.localRotation, teleport.transform.rotation) >= 1)
+        while (Quaternion.Angle(playerController.transform.rotation, teleport.transform.rotation) >= 1)
         {
-            playerController.transform.localRotation = Quaternion.Slerp(playerController.transform.localRotation, teleport.transform.rotation, Toolbox.TimeClamped(startTime, turnTime) / turnTime);
+            playerController.transform.rotation = Quaternion.Slerp(playerController.transform.rotation, teleport.transform.rotation, Toolbox.TimeClamped(startTime, turnTime) / turnTime);
             yield return null;
         }
 

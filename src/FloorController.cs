@@ -160,7 +160,7 @@ public class FloorController : MonoBehaviour, IFloorCallbacks, Inputs {
 	public void HandleFlicked(object sender, System.EventArgs e) {
 		// Don't allow a flick to affect the floors rotation if the player is currently on that floor
 		// Or if either rotators are locked
-		if ((fm.lockPlayerFloor && floorNumber == pc.GetFloorNumber()) || floorLocked) {	return; }
+		if ((fm.lockPlayerFloor && pc != null && floorNumber == pc.GetFloorNumber()) || floorLocked) {	return; }
 
 		TouchScript.Gestures.FlickGesture gesture = (TouchScript.Gestures.FlickGesture)sender;
 
@@ -185,11 +185,11 @@ public class FloorController : MonoBehaviour, IFloorCallbacks, Inputs {
 
 	public void HandlePanCompleted(object sender, System.EventArgs e) {
 		// Don't allow a pan to affect the floors rotation if the player is currently on that floor
-		if (fm.lockPlayerFloor && floorNumber == pc.GetFloorNumber()) { return; }
+		if (fm.lockPlayerFloor && pc != null && floorNumber == pc.GetFloorNumber()) { return; }
 		
 		// The visible angle is snapped, not the accumulated target, so the floor settles from
-		// where it actually is.
-		Vector3 angles = transform.eulerAngles;
+		// where it actually is. It is read in the parent's space, as the target is local.
+		Vector3 angles = transform.localEulerAngles;
 		
 		// Snaps the floor to the correct cardinal angle
 		angles.y = Toolbox.snapToClosestCardinalAngle(angles.y);
@@ -202,7 +202,7 @@ public class FloorController : MonoBehaviour, IFloorCallbacks, Inputs {
 
 	public void HandlePanStarted(object sender, System.EventArgs e) {
 		// Don't allow a pan to affect the floors rotation if the player is currently on that floor
-		if (fm.lockPlayerFloor && floorNumber == pc.GetFloorNumber()) { return; }
+		if (fm.lockPlayerFloor && pc != null && floorNumber == pc.GetFloorNumber()) { return; }
 
 		// Saved for the relative value sent with each FloorPanning notification.
 		startPanRotation = transform.localRotation;
@@ -232,7 +232,7 @@ public class FloorController : MonoBehaviour, IFloorCallbacks, Inputs {
 		Vector3 axis = Vector3.up;
 		
 		// Don't allow a pan to affect the floors rotation if the player is currently on that floor
-		if (fm.lockPlayerFloor && floorNumber == pc.GetFloorNumber()) { return; }
+		if (fm.lockPlayerFloor && pc != null && floorNumber == pc.GetFloorNumber()) { return; }
 
         // Floor is locked
 		if (floorLocked) {
@@ -269,7 +269,8 @@ public class FloorController : MonoBehaviour, IFloorCallbacks, Inputs {
 
 		// Notification
 		var userInfo = new Hashtable();
-		userInfo.Add("rotationRelativeToStartY", localRotationToGo.y - startPanRotation.y);
+		// The turn in degrees about y since the pan started, from -180 to 180.
+		userInfo.Add("rotationRelativeToStartY", (localRotationToGo.eulerAngles.y - startPanRotation.eulerAngles.y + 540f) % 360f - 180f);
 		userInfo.Add("floorNumber", floorNumber);
 		NotificationCenter.DefaultCenter.PostNotification(this, "FloorPanning", userInfo);
 

@@ -23,6 +23,8 @@ public class FloorManager : MonoBehaviour {
     private List<FloorController> floorCon = new List<FloorController>();
     // Used to prevent spam rotating the entire tower
     private bool bFloorRotating = false;
+    // Floors still turning; the flag above is cleared only when the last one finishes
+    private int floorsRotating = 0;
 
 
 	// Subscribers
@@ -118,7 +120,7 @@ public class FloorManager : MonoBehaviour {
             {
                 // Passing override true lets every floor start even though the first coroutine has
                 // already set bFloorRotating. This path does not check lockPlayerFloor. The flag
-                // is cleared by whichever floor finishes first.
+                // is cleared by the last floor to finish.
                 StartCoroutine(RotateFloor(floors[i], i, clockwise, true));           
             }
         }
@@ -163,6 +165,7 @@ public class FloorManager : MonoBehaviour {
 
         // Prevent the spamming of tower rotation
         bFloorRotating = true;
+        floorsRotating++;
 
         // Call the floorStartRotating method for each subscrier
         foreach (IFloorCallbacks subscriber in subscribers) {
@@ -188,8 +191,9 @@ public class FloorManager : MonoBehaviour {
 		// Get rid of marginal rotation offset
 		floor.transform.localRotation = newRotation;
 
-        // Allow the rotate tower to operate again
-        bFloorRotating = false;
+        // Allow the rotate tower to operate again once no floor is turning
+        floorsRotating--;
+        bFloorRotating = floorsRotating > 0;
 
 		// Call the floorStopRotating method for each subscriber
 		foreach (IFloorCallbacks subscriber in subscribers) {

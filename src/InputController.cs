@@ -76,8 +76,6 @@ public class InputController : MonoBehaviour,Inputs {
 
     public void enable() {
         isDisabled = false;
-        // A press taken while input was off had its release skipped, so its gesture ends here.
-        inputState = InputType.None;
     }
 
     public void disable() {
@@ -128,10 +126,15 @@ public class InputController : MonoBehaviour,Inputs {
 			holdRoutine = StartCoroutine(holdDetection());
 		}
 
-        // The press handling above still runs while disabled; only release handling and dispatch
-        // are skipped.
+        // The press handling above still runs while disabled; a release there ends the gesture
+        // and its pending checks, and only dispatch is skipped.
         if (isDisabled)
         {
+            if (Input.GetMouseButtonUp(0)) {
+                if (holdRoutine != null) {StopCoroutine(holdRoutine);}
+                if (dragRoutine != null) {StopCoroutine(dragRoutine);}
+                inputState = InputType.None;
+            }
             return;
         }
 		

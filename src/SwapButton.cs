@@ -53,10 +53,11 @@ public class SwapButton : WirePart, IFloorCallbacks, Inputs
 
     public new void FloorStopRotating(int floorNumber, bool clockwise)
     {
+        // The search in the base call refills the list, so a gate no longer wired drops out.
+        connectedTo = new List<GameObject>();
         base.FloorStopRotating(floorNumber, clockwise);
 
-        // A rotation that delivered no message clears the list; if any message arrived, the list
-        // is kept and only gains new endpoints.
+        // A rotation that delivered no message leaves the list empty.
         if (gotMessage == false)
         {
             connectedTo = new List<GameObject>();

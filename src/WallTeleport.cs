@@ -181,13 +181,14 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
 	{
 		// The height is read before reparenting, so it is in the old floor's local space.
 		float playerY = player.transform.localPosition.y;
-		player.transform.SetParent(teleport.GetComponent<Teleport> ().floor);
-		player.UpdateFloorNumber ();
 		yield return StartCoroutine(Toolbox.PlayerLookAt(player.transform, insidePoint.transform, 0.5f));
 
-		// A teleport needs more than one connected teleporter and no floor rotating.
+		// A teleport needs more than one connected teleporter and no floor rotating; only then does
+		// the player move to the destination floor.
 		if(teleporterGO.connectedTo.Count > 1 && !panning)
 		{
+			player.transform.SetParent(teleport.GetComponent<Teleport> ().floor);
+			player.UpdateFloorNumber ();
 			am.TriggerEvent ("Play_TeleportWall");
 			if (GetComponent<ClickEvent> () != null) 
 			{

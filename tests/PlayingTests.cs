@@ -85,6 +85,23 @@ public class PlayingTests
     }
 
     [Fact]
+    public void TapAfterASmallFloorNudgeWalks()
+    {
+        Load(PannableFloors);
+        Input.SetMousePosition(TestLevel.OnScreen(new Vector3(0, 2.6f, -3)));
+        Input.SetMouseButton(0, true);
+        Engine.Step();
+        Input.SetMousePosition(Input.mousePosition + new Vector3(12, 0, 0));
+        Engine.Step();
+        Input.SetMouseButton(0, false);
+        Engine.RunFor(1);
+
+        TestLevel.Tap(new Vector3(3, 0.1f, -4));
+        Engine.RunFor(3);
+        Assert.Equal(3f, Player.transform.position.x, 1);
+    }
+
+    [Fact]
     public void FlickTurnsFloorNinetyDegrees()
     {
         Load();
@@ -121,6 +138,24 @@ public class PlayingTests
         Assert.True(Player.GetComponent<NavMeshAgent>().enabled);
         Assert.False(Player.GetComponentInChildren<Animator>().GetBool("FloorRotating"));
         Assert.True(Posted("Stop_Rotation") && Posted("Play_KlickRotation"));
+    }
+
+    [Fact]
+    public void PanInATurnedTowerSnapsToTheFloorsOwnGrid()
+    {
+        Load(() =>
+        {
+            PannableFloors();
+            var tower = new GameObject("Tower").transform;
+            GameObject.Find("Floor0").transform.SetParent(tower);
+            GameObject.Find("Floor1").transform.SetParent(tower);
+            tower.rotation = Quaternion.Euler(0, 40, 0);
+        });
+        Transform upper = GameObject.Find("Floor1").transform;
+        TestLevel.Drag(new Vector3(0, 2.6f, -3), new Vector2(-Screen.width * 0.12f, 0), 12);
+        Engine.RunFor(2);
+
+        Assert.Equal(0f, Quaternion.Angle(upper.localRotation, Quaternion.identity), 0);
     }
 
     [Fact]
@@ -162,6 +197,18 @@ public class PlayingTests
         Assert.Equal(90f, GameObject.Find("Floor0").transform.localEulerAngles.y, 0);
         Assert.Equal(60f, GameObject.Find("RoundFloor").transform.localEulerAngles.y, 0);
         Assert.True(Player.GetComponent<NavMeshAgent>().enabled);
+    }
+
+    [Fact]
+    public void TowerTurnedAgainQuicklyEndsOnItsGrid()
+    {
+        Load(() => GameObject.Find("Floor1").name = "RoundFloor");
+        FloorManager fm = GameObject.FindGameObjectWithTag("FloorManager").GetComponent<FloorManager>();
+        for (int i = 0; i < 60; i++) { fm.RotateTower(true); Engine.Step(); }
+        Engine.RunFor(3);
+
+        Assert.Equal(180f, GameObject.Find("Floor0").transform.localEulerAngles.y, 2);
+        Assert.Equal(120f, GameObject.Find("RoundFloor").transform.localEulerAngles.y, 2);
     }
 
     [Fact]

@@ -144,6 +144,21 @@ public class WireTests
     }
 
     [Fact]
+    public void MirrorTripStoppedByATurnLeavesPlayerOnOwnFloor()
+    {
+        MirrorLevel(true);
+        Transform low = Tele(0).transform;
+        TestLevel.Tap(low.Find("Mirror").position);
+        for (int i = 0; i < 300 && Vector3.Distance(low.Find("InteractionPoint").position, Player.transform.position) > 0.3f; i++) Engine.Step();
+        GameObject.FindGameObjectWithTag("FloorManager").GetComponent<FloorManager>().RotateFloor(1, true);
+        Engine.RunFor(3);
+
+        Assert.False(Posted("Play_TeleportWall"));
+        Assert.Equal("Floor0", Player.transform.parent.name);
+        Assert.Equal(0, Player.GetComponent<PlayerController>().GetFloorNumber());
+    }
+
+    [Fact]
     public void MirrorTappedOnAnotherFloorMakesOneTrip()
     {
         GameObject high = null;
@@ -296,6 +311,22 @@ public class WireTests
     }
 
     [Fact]
+    public void PlayerOnATurnedFloorFacesTheDoorAsHeWalksIn()
+    {
+        Load(() =>
+        {
+            ColourDoor("Below", 0, 2.5f, DoorColorType.ColorBlue);
+            ColourDoor("Above", 1, 2.5f, DoorColorType.ColorBlue);
+            GameObject.Find("Floor0").transform.rotation = Floor1.rotation = Quaternion.Euler(0, 90, 0);
+        });
+        TestLevel.Tap(GameObject.Find("Below").transform.position);
+        for (int i = 0; i < 600 && !Posted("Play_TeleportWall"); i++) Engine.Step();
+
+        Assert.True(Posted("Play_TeleportWall"));
+        Assert.True(Quaternion.Angle(Player.transform.rotation, GameObject.Find("Above").transform.rotation) < 2);
+    }
+
+    [Fact]
     public void TurnsThatBreakAndMendSwapWireDropAndFindItsDoors()
     {
         SwapLevel();
@@ -309,5 +340,14 @@ public class WireTests
         // A turn that ends where it began finds the same doors again.
         Turn(0.1f);
         Assert.Equal(2, swap.connectedTo.Count);
+    }
+
+    [Fact]
+    public void TurnThatBreaksOneSwapWireKeepsOnlyTheWiredDoor()
+    {
+        SwapLevel();
+        GameObject near = ColourDoor("Near", 0, -1.2f, DoorColorType.ColorGreen);
+        Turn();
+        Assert.Equal(new[] { near }, GameObject.Find("SwapButton").GetComponent<SwapButton>().connectedTo);
     }
 }

@@ -109,7 +109,7 @@ namespace TouchScript.Behaviors {
 			
 			Hashtable args = new Hashtable();
 			args["rotation"] = localQuaternionToRotate;
-			args["rotationRelativeToStartY"] = localRotationToGo.y - startPanRotation.y;
+			args["rotationRelativeToStartY"] = (localRotationToGo.eulerAngles.y - startPanRotation.eulerAngles.y + 540f) % 360f - 180f;
 			NotificationCenter.DefaultCenter.PostNotification(this, "BaseFloorFlicked", args);
 		}
 		
@@ -126,7 +126,7 @@ namespace TouchScript.Behaviors {
 			am.TriggerEvent ("Play_Camera_Rotation");
 			
 			if(LockCameraPan || cameraContainer.GetComponent<DynamicCamera>().zoomedIn) return;
-			startPanRotation = this.transform.localRotation;
+			startPanRotation = cameraContainer.transform.localRotation;
 			NotificationCenter.DefaultCenter.PostNotification(this, "BaseFloorPanStarted", new Hashtable());
 		}
 
@@ -153,7 +153,7 @@ namespace TouchScript.Behaviors {
 			
 			Hashtable args = new Hashtable();
 			args["rotation"] = localQuaternionToRotate;
-			args.Add("rotationRelativeToStartY", localRotationToGo.y - startPanRotation.y);
+			args.Add("rotationRelativeToStartY", (localRotationToGo.eulerAngles.y - startPanRotation.eulerAngles.y + 540f) % 360f - 180f);
 			NotificationCenter.DefaultCenter.PostNotification(this, "BaseFloorPanning", args);
 		}
 	}
