@@ -84,8 +84,8 @@ public class ButtonController : MonoBehaviour {
 
 	//Lerp while starting application
 	public IEnumerator LerpToButtonStart(int position) {
-		//wait till the right position is reached
-		while (!Mathf.Approximately(panel.anchoredPosition.y, position))
+		//wait till the right position is reached or the player drags the list
+		while (!dragging && !Mathf.Approximately(panel.anchoredPosition.y, position))
 		{
 			LerpToButton(position);
 			yield return null;

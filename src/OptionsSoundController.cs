@@ -98,7 +98,7 @@ public class OptionsSoundController : MonoBehaviour {
         {
             // With sound off and music off everything stops; with music on only the non-music
             // event is sent.
-            if (!Convert.ToBoolean(PlayerPrefs.GetInt("musicOn")))
+            if (!Convert.ToBoolean(PlayerPrefs.GetInt("musicOn", 1)))
             {
                 am.TriggerEvent("Stop_All");
             }

@@ -58,7 +58,7 @@ public class Singleton<T> : MonoBehaviour
             if (options != null)
                 persistent = options.DontDestroyOnLoad;
 
-            if (Application.platform == RuntimePlatform.WindowsEditor && Application.isPlaying && persistent)
+            if (Application.isPlaying && persistent)
             {
                 Destroy(gameObject);
                 return;
@@ -100,8 +100,10 @@ public class Singleton<T> : MonoBehaviour
 
     public virtual void OnDestroy()
     {
-        // Clearing the field lets the next Instance access find or create a fresh one.
-        instance = null;
+        // Clearing the field lets the next Instance access find or create a fresh one. A destroyed
+        // duplicate leaves the live instance in place.
+        if (instance == this)
+            instance = null;
     }
 }
 

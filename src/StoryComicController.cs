@@ -143,7 +143,7 @@ public class StoryComicController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// fadeSpeed is used as the fade length in seconds.
+	/// fadeSpeed is used as the fade length in seconds; the panel ends fully opaque.
 	/// </summary>
 	IEnumerator ShowStoryElement (StoryElement element)
 	{
@@ -157,6 +157,9 @@ public class StoryComicController : MonoBehaviour
 					t += Time.deltaTime;
 					yield return null;
 			}
+			Color shown = element.storyImage.color;
+			shown.a = 1f;
+			element.storyImage.color = shown;
 
 	}
 

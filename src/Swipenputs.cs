@@ -35,8 +35,9 @@ public class Swipenputs : MonoBehaviour {
 	if (touches.Length > 0)
 		{
 
-			// Single touch.
+			// Single touch. A new touch takes over from a running snap.
 			if(touches.Length == 1){
+				StopAllCoroutines();
 				if(touches[0].phase == TouchPhase.Moved ){
 					Vector2 delta = touches[0].deltaPosition;
 					// Only mostly vertical drags move the target, and it moves opposite to the

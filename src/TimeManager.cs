@@ -34,12 +34,12 @@ public class TimeManager : MonoBehaviour
 	{
 
 			while (timeElapsed < duration) {
-					// Time.deltaTime is scaled, so a slower scale also slows this change. With a
-					// duration of 2, timeElapsed reaches 2 after 4 seconds at scale 1. A duration
-					// of 0 skips the loop.
-					timeElapsed += Time.deltaTime / duration;
+					// Unscaled time, so the change lasts duration real seconds whatever the scale,
+					// and a change to 0 ends. A duration of 0 skips the loop to the line below it.
+					timeElapsed += Time.unscaledDeltaTime;
 					Time.timeScale = Mathf.Lerp (prevTimeScale, timeScale, timeElapsed / duration);
 					yield return null;
 			}
+			Time.timeScale = timeScale;
 	}
 }

@@ -51,7 +51,8 @@ public static class Toolbox
 
     public static float DeltaRotation(float previous, float next)
     {
-        return Mathf.Min(next - previous, previous - next, next - previous + 360, previous - next + 360);
+        // The shortest turn between the two angles, without its sign: 350 and 10 give 20.
+        return Mathf.Min(Mathf.Abs(next - previous), Mathf.Abs(next - previous + 360), Mathf.Abs(previous - next + 360));
     }
 
     public static List<GameObject> GetFloors()
@@ -90,8 +91,8 @@ public static class Toolbox
 		anim.SetFloat ("velocity", 0.5f);
         while(Vector3.Distance(player.transform.position, movePoint) >= 0.1f)
         {
-            Vector3 v = Vector3.Slerp(player.transform.position, movePoint, TimeClamped(startTime, time) / time);
-			anim.SetFloat("velocity", Vector3.Distance(Vector3.zero, v) / 10f);
+            Vector3 v = Vector3.Lerp(player.transform.position, movePoint, TimeClamped(startTime, time) / time);
+			anim.SetFloat("velocity", Vector3.Distance(player.transform.position, v) / Time.deltaTime / 10f);
 			player.transform.position = v;
             yield return null;
         }
@@ -133,10 +134,10 @@ public static class Toolbox
                 currentDirectionIndex = i;
         }
         // Each whole 90 degrees steps one place clockwise. For example, "East" with 180 gives 1 +
-        // 2 = 3, which is "West". 135 counts as one step. An unknown direction starts from
-        // "North".
+        // 2 = 3, which is "West". 135 counts as one step, and -90 one step back. An unknown
+        // direction starts from "North".
         currentDirectionIndex = currentDirectionIndex + ((int)((rotation % 360f) / 90f));
-        return directions[currentDirectionIndex % 4];
+        return directions[(currentDirectionIndex % 4 + 4) % 4];
     }
 	
 	public static GameObject FindParentWithTag(GameObject childObject, string tag)

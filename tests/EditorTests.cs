@@ -222,7 +222,9 @@ public class TriggerTests
         TestLevel.Load(() =>
         {
             new GameObject("TimeManager", typeof(TimeManager)).tag = "TimeManager";
-            Box("SlowMotion", 1, true, typeof(TimeScaleTrigger)).GetComponent<TimeScaleTrigger>().timeScale = 0.5f;
+            var slow = Box("SlowMotion", 1, true, typeof(TimeScaleTrigger)).GetComponent<TimeScaleTrigger>();
+            slow.timeScale = 0.5f;
+            slow.changeDuration = 2;
             gem = Box("Gem", 2, true, typeof(CollectAble));
             block = Box("Block", 3, false);
             block.tag = "Collectable";

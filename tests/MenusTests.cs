@@ -221,7 +221,7 @@ public class MenusTests
             bc.lastLevelFinished = 2;
         });
         Engine.LoadScene("LevelSelect");
-        Engine.RunFor(2);
+        Engine.Step(10);
         RectTransform list = C<RectTransform>("Panel");
         for (int i = 0; i < 4; i++) Assert.Equal(i < 3, C<Button>("UIButton" + i).enabled && !C<Image>("Lock" + i).enabled);
         C<ButtonController>("Buttons").StartDrag();

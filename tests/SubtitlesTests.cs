@@ -165,7 +165,7 @@ public class SubtitlesTests
             skip.AddComponent<Image>();
             skip.AddComponent<Button>();
             Make("Comic").AddComponent<StoryComicController>().storyList = Enumerable.Range(1, 3)
-                .Select(i => new StoryElement { storyImage = Make("Panel" + i).AddComponent<Image>() }).ToList();
+                .Select(i => new StoryElement { storyImage = Make("Panel" + i).AddComponent<Image>(), fadeSpeed = i < 3 ? 1 : 0 }).ToList();
         });
         Engine.AddScene("LevelPicker", () => { });
         Engine.LoadScene("Story");
@@ -186,12 +186,13 @@ public class SubtitlesTests
         Assert.InRange(panels[0].color.a, 0.4f, 0.6f);
         Assert.Equal(0f, panels[1].color.a);
         Engine.RunFor(4f);
-        Assert.True(panels[0].color.a > 0.95f);
+        Assert.Equal(1f, panels[0].color.a);
         Assert.InRange(panels[1].color.a, 0.4f, 0.6f);
         Assert.Equal(0f, panels[2].color.a);
         var skip = GameObject.FindGameObjectWithTag("SkipButton");
         Assert.Equal("skip_v1_da", skip.GetComponent<Image>().sprite.name);
         Engine.RunFor(8f);
+        Assert.Equal(1f, panels[2].color.a);
         Assert.Equal("continue_v1_da", skip.GetComponent<Image>().sprite.name);
         Assert.Equal("continue_click_v1_da", skip.GetComponent<Button>().spriteState.pressedSprite.name);
 

@@ -212,6 +212,7 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
+        public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime = 0.02f;
         public static float timeScale = 1f;
         public static int frameCount { get; private set; }
@@ -219,13 +220,14 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             frameCount++;
+            unscaledDeltaTime = dt;
             deltaTime = dt * timeScale;
             time += deltaTime;
         }
 
         internal static void Reset()
         {
-            time = deltaTime = 0;
+            time = deltaTime = unscaledDeltaTime = 0;
             timeScale = 1f;
             frameCount = 0;
         }
