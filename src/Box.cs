@@ -2,10 +2,6 @@ using UnityEngine;
 
 public class Box : WirePart 
 {
-    public Box()
-    {
-    }
-
     protected override void InactiveWireColor() 
 	{
 	}

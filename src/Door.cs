@@ -24,10 +24,6 @@ public class Door : WirePart, IFloorCallbacks, Activateable
 	private float BsearchRange = 0.3f;
 
 
-    public Door()
-    {
-    }
-
     new void Awake()
     {
         base.Awake();

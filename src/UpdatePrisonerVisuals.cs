@@ -4,10 +4,6 @@ using UnityEngine.UI;
 public class UpdatePrisonerVisuals : MonoBehaviour {
 
 
-    public UpdatePrisonerVisuals()
-    {
-    }
-
     // Use this for initialization
     void Start () {
 		
