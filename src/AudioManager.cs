@@ -16,12 +16,12 @@ public class AudioManager : Singleton<AudioManager>
 	void Awake()
 	{
 		// Missing keys default to on, so on a first run both music and sound play.
-		if(!Convert.ToBoolean(PlayerPrefs.HasKey("musicOn")))
+		if(!PlayerPrefs.HasKey("musicOn"))
 		{
 			PlayerPrefs.SetInt("musicOn", 1);
 		}
 		
-		if(!Convert.ToBoolean(PlayerPrefs.HasKey("soundOn")))
+		if(!PlayerPrefs.HasKey("soundOn"))
 		{
 			PlayerPrefs.SetInt("soundOn", 1);
 		}

@@ -34,7 +34,7 @@ public class ButtonController : MonoBehaviour {
 			// remember Spaceship position
 			localPosition = spaceship.transform.localPosition;
 			//hardcode jump to current level
-			int position = (int)(lastLevelFinished - 1) * -buttonDistance;
+			int position = (lastLevelFinished - 1) * -buttonDistance;
 			StartCoroutine(LerpToButtonStart(position));
 			//set Spaceship to Button: Spaceship has to be child of LevelButton so that it can scroll together with panel
 			spaceship.transform.SetParent(buttons [lastLevelFinished - 1].transform.GetChild(0).transform);
@@ -66,7 +66,7 @@ public class ButtonController : MonoBehaviour {
 		}
 
 		if(!dragging) { //dragging off and scroll to the middle
-			LerpToButton((int)minButtonNum * -buttonDistance);
+			LerpToButton(minButtonNum * -buttonDistance);
 		}
    
 	}

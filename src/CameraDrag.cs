@@ -225,7 +225,7 @@ public class CameraDrag : MonoBehaviour {
 		buttonYPositions.Sort();
 		
 		for(int i = 0; i < buttonSequence.Length; i++) {
-			buttonSequence[i] = buttonsY[buttonYPositions[(int)i]];
+			buttonSequence[i] = buttonsY[buttonYPositions[i]];
 		}
 		
 		if(buttonSequence[0].CompareTag("LevelButton")) buttonDistance = (int)Mathf.Abs(buttonYPositions[0]-buttonYPositions[1]);
