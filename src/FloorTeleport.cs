@@ -171,15 +171,15 @@ public class FloorTeleport : MonoBehaviour, IFloorCallbacks, Inputs {
 		player.transform.parent = f;
 		playerController.UpdateFloorNumber();
 		playerAnim.SetTrigger(up ? "TeleportUp" : "TeleportDown");
-		yield return new WaitForSeconds(up ? 0.2f : 0.2f);
+		yield return new WaitForSeconds(0.2f);
 		if (!up) {
 			foreach (GameObject go in upParticles) {
-				go.GetComponent<Animator>().SetTrigger("teleport");;
+				go.GetComponent<Animator>().SetTrigger("teleport");
 			}
 		}
 		else {
 			foreach (GameObject go in downParticles) {
-				go.GetComponent<Animator>().SetTrigger("teleport");;
+				go.GetComponent<Animator>().SetTrigger("teleport");
 			}
 		}
 		// The companion waits 0.15 s in its own coroutine, and the XZ squash runs alongside; the

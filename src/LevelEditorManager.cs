@@ -207,7 +207,7 @@ public class LevelEditorManager : MonoBehaviour, Inputs {
 		// A drag of more than 50 units starts one 90 degree turn, ignored while a turn is running
 		// or in play mode. A drag to the right passes true and turns +90 about y.
 		if(!this.playMode && rotateCameraRoutine == null && Vector3.Distance(startPoint, currentPoint) > 50) {
-			rotateCameraRoutine = StartCoroutine(RotateCamera(startPoint.x-currentPoint.x < 0? true : false));
+			rotateCameraRoutine = StartCoroutine(RotateCamera(startPoint.x-currentPoint.x < 0));
 		}
 	}
 
@@ -218,8 +218,7 @@ public class LevelEditorManager : MonoBehaviour, Inputs {
 		float startTime = Time.time;
 		float turnTime = 2.0f;
 		
-		Quaternion rotation =  new Quaternion();
-		rotation = Quaternion.Euler( 0, cameraObject.transform.rotation.eulerAngles.y + (left ? 90f : -90f), 0);
+		Quaternion rotation = Quaternion.Euler( 0, cameraObject.transform.rotation.eulerAngles.y + (left ? 90f : -90f), 0);
 
 		// The loop ends within 0.5 degrees of the target and then snaps exactly, so repeated turns
 		// do not build up error.

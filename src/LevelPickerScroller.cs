@@ -78,12 +78,11 @@ public class LevelPickerScroller : MonoBehaviour
 
 	private void setDefaults()
 	{
-		LevelPickerScroller instance = this;
 		Vector3 fromTowerPos = - lightBeam.transform.TransformPoint(lightBeam.transform.position) + new Vector3(0, 10, 0);
 
 		transform.localPosition = fromTowerPos;
 
-		instance.localPositionToGO = fromTowerPos;
+		localPositionToGO = fromTowerPos;
 		// The target is never above 0, even if the start position derived from the light beam is.
 		if(localPositionToGO.y > 0) localPositionToGO = new Vector3(localPositionToGO.x, 0, localPositionToGO.z);
 	}

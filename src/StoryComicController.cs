@@ -63,7 +63,7 @@ public class StoryComicController : MonoBehaviour
 	{
 
 			// Any stored language other than "Danish" uses the English assets.
-			bool isDanish = PlayerPrefs.GetString ("Language", "English")  == "Danish" ? true : false;
+			bool isDanish = PlayerPrefs.GetString ("Language", "English")  == "Danish";
 
 			if (isDanish) {
 				am.TriggerEvent ("Play_Music_1_DA");

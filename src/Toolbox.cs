@@ -46,7 +46,7 @@ public static class Toolbox
 
     public static bool Quat3Equal(Quaternion a, Quaternion b)
     {
-        return Quaternion.Angle(a, b) == 0f ? true : false;
+        return Quaternion.Angle(a, b) == 0f;
     }
 
     public static float DeltaRotation(float previous, float next)
@@ -68,8 +68,7 @@ public static class Toolbox
     {
 
         float startTime = Time.time;
-        float offset = player.tag == "Player" ? 0 : 0;
-        Quaternion rotation = Quaternion.Euler(0, Quaternion.LookRotation(lookAt.position - player.position).eulerAngles.y + offset, 0);
+        Quaternion rotation = Quaternion.Euler(0, Quaternion.LookRotation(lookAt.position - player.position).eulerAngles.y, 0);
         // Stops within 1 degree of the target and never snaps to the exact rotation.
         while (Quaternion.Angle(player.transform.rotation, rotation) >= 1)
         {
