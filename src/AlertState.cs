@@ -8,8 +8,8 @@ public class AlertState : IEnemyState {
     private readonly StatePatternEnemy enemy;
     private float searchTimer;
 
-    public AlertState(StatePatternEnemy statePaternEnemy) {
-        enemy = statePaternEnemy;
+    public AlertState(StatePatternEnemy statePatternEnemy) {
+        enemy = statePatternEnemy;
     }
 
     public void UpdateState() {

@@ -8,8 +8,8 @@ public class ChaseState : IEnemyState {
     private readonly StatePatternEnemy enemy;
     private float lostTimer;
 
-    public ChaseState(StatePatternEnemy statePaternEnemy) {
-        enemy = statePaternEnemy;
+    public ChaseState(StatePatternEnemy statePatternEnemy) {
+        enemy = statePatternEnemy;
     }
 
     public void UpdateState() {

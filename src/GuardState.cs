@@ -13,8 +13,8 @@ public class GuardState : IEnemyState {
     private Vector3 oldRot;
     private Vector3 endRot;
     private bool firstIteration = true;
-    public GuardState(StatePatternEnemy statePaternEnemy) {
-        enemy = statePaternEnemy;
+    public GuardState(StatePatternEnemy statePatternEnemy) {
+        enemy = statePatternEnemy;
     }
     public void UpdateState() {
         Look();

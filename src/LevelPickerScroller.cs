@@ -132,8 +132,8 @@ public class LevelPickerScroller : MonoBehaviour
 	
 	private void HandlePanned(object sender, System.EventArgs e)
 	{	
-		SimplePanGesture instance = (SimplePanGesture)sender;
+		SimplePanGesture gesture = (SimplePanGesture)sender;
 		// Pans are not clamped until HandlePanCompleted runs.
-		localPositionToGO += instance.LocalDeltaPosition * PanMultiplier;
+		localPositionToGO += gesture.LocalDeltaPosition * PanMultiplier;
 	}
 }

@@ -14,9 +14,9 @@ public class PatrolState : IEnemyState
     private Vector3 newRot;
     private Vector3 oldRot;
 
-    public PatrolState(StatePatternEnemy statePaternEnemy)
+    public PatrolState(StatePatternEnemy statePatternEnemy)
     {
-        enemy = statePaternEnemy;
+        enemy = statePatternEnemy;
     }
 
     public void UpdateState()

@@ -26,7 +26,7 @@ public class PlayerController : Teleportable, IFloorCallbacks, Inputs
     InputController inputController;
     NavMeshAgent navigationAgent;
     Animator anim;
-    Animator lenonAnim;
+    Animator lennonAnim;
     CompanionController companionController;
     DrawPhysicsLine phyLine;
     private AudioManager am;
@@ -120,7 +120,7 @@ public class PlayerController : Teleportable, IFloorCallbacks, Inputs
         if (companion != null)
         {
             companionController = companion.GetComponent<CompanionController>();
-            lenonAnim = companion.GetComponentInChildren<Animator>();
+            lennonAnim = companion.GetComponentInChildren<Animator>();
         }
 
         NotificationCenter.DefaultCenter.AddObserver(this, "FloorPanning");
@@ -428,7 +428,7 @@ public class PlayerController : Teleportable, IFloorCallbacks, Inputs
 
         if (companion != null)
         {
-            lenonAnim.SetTrigger("Die");
+            lennonAnim.SetTrigger("Die");
         }
         StartCoroutine(startAni(causeOfDeath,killer));
     }

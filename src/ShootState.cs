@@ -13,8 +13,8 @@ public class ShootState : IEnemyState {
     LineRenderer lineRenderer;
     RaycastHit hit;
 
-    public ShootState(StatePatternEnemy statePaternEnemy) {
-        enemy = statePaternEnemy;
+    public ShootState(StatePatternEnemy statePatternEnemy) {
+        enemy = statePatternEnemy;
     }
     public void OnTriggerEnter(Collider other) { }
 

@@ -184,21 +184,21 @@ public class StatePatternEnemy : MonoBehaviour, IFloorCallbacks {
     }
 
     public void ShootLazer(Vector3 hit) {
-        GameObject x = (GameObject)Instantiate(lazerShot, eyes.transform.position, Quaternion.Euler(Vector3.zero));
-        x.transform.parent = eyes.transform;
+        GameObject shot = (GameObject)Instantiate(lazerShot, eyes.transform.position, Quaternion.Euler(Vector3.zero));
+        shot.transform.parent = eyes.transform;
         // The shot model is tilted by facing. A yaw in (55,135) or (220,300), such as 90, gets Z
         // 90; any other yaw, such as 0, gets X 90.
         if ((navmeshAgent.transform.eulerAngles.y % 360 < 135 && navmeshAgent.transform.eulerAngles.y  % 360 > 55) || (navmeshAgent.transform.eulerAngles.y % 360 < 300 && navmeshAgent.transform.eulerAngles.y  %360 > 220)) {
-            x.transform.eulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
+            shot.transform.eulerAngles = new Vector3(0.0f, 0.0f, 90.0f);
         } else
-            x.transform.eulerAngles = new Vector3(90.0f, 0.0f, 0.0f);
+            shot.transform.eulerAngles = new Vector3(90.0f, 0.0f, 0.0f);
         // Parented to the eyes while it is set up, then unparented so it no longer moves with the
         // enemy.
-        x.SetActive(true);
-        x.SendMessage("setDirection", hit);
-        x.SendMessage("setSpeed", speedOfShot);
-        x.SendMessage("whosYourDaddy", this.gameObject);
-        x.transform.parent = null;
+        shot.SetActive(true);
+        shot.SendMessage("setDirection", hit);
+        shot.SendMessage("setSpeed", speedOfShot);
+        shot.SendMessage("whosYourDaddy", this.gameObject);
+        shot.transform.parent = null;
         // Cleared here and re-armed by ShootState after reloadTime.
         oneShot = false;
     }
@@ -228,28 +228,28 @@ public class StatePatternEnemy : MonoBehaviour, IFloorCallbacks {
     /// name order. If any waypoint lies on another floor, circular patrol is turned off.
     /// </summary>
     private void FindWaypoints() {
-        GameObject[] wayPointsLOT = GameObject.FindGameObjectsWithTag("Waypoint");
-        GameObject[] wayPointBuffer = new GameObject[wayPointsLOT.Length];
-        int connect = 0;
-        for (int i = 0; i < wayPointsLOT.Length; i++) {
-            if (wayPointsLOT[i].GetComponentInParent<FloorController>().floorNumber == floorNumber) {
-                wayPointBuffer[connect] = wayPointsLOT[i];
-                connect += 1;
+        GameObject[] allWayPoints = GameObject.FindGameObjectsWithTag("Waypoint");
+        GameObject[] wayPointBuffer = new GameObject[allWayPoints.Length];
+        int found = 0;
+        for (int i = 0; i < allWayPoints.Length; i++) {
+            if (allWayPoints[i].GetComponentInParent<FloorController>().floorNumber == floorNumber) {
+                wayPointBuffer[found] = allWayPoints[i];
+                found += 1;
             }
         }
-        GameObject[] wayPointsEach = new GameObject[connect];
-        for (int i = 0; i < connect; i++) {
-            wayPointsEach[i] = wayPointBuffer[i];
+        GameObject[] floorWayPoints = new GameObject[found];
+        for (int i = 0; i < found; i++) {
+            floorWayPoints[i] = wayPointBuffer[i];
         }
 
-        BubbleSortGOArray(wayPointsEach);
+        BubbleSortGOArray(floorWayPoints);
 
-        wayPoints = new Transform[connect];
+        wayPoints = new Transform[found];
 
-        for (int i = 0; i < connect; i++) {
-            wayPoints[i] = wayPointsEach[i].transform;
+        for (int i = 0; i < found; i++) {
+            wayPoints[i] = floorWayPoints[i].transform;
         }
-        if (wayPoints.Length < wayPointsLOT.Length) // Enemy should NOT patrol around the floor
+        if (wayPoints.Length < allWayPoints.Length) // Enemy should NOT patrol around the floor
         {
             cirkularPatrol = false;
         }
