@@ -35,8 +35,6 @@ public class Prisoner: MonoBehaviour, Inputs  {
 	}
 
 	void Start () {
-		Image[] childImages = prisonerPickUp.GetComponentsInChildren<Image> ();
-
 		foreach (GameObject transition in GameObject.FindGameObjectsWithTag("Transition")) {
 			if (transition.GetComponent<Dumbledoors> ().exit) {
 				door = transition.GetComponent<Dumbledoors> ();
