@@ -14,25 +14,25 @@ public class DestinationMarkerController : MonoBehaviour {
 	
 	public void ShowMarker(GameObject module, Quaternion rotation)
 	{
-		Vector3 moduleTransform = Vector3.zero;
+		Vector3 modulePosition = Vector3.zero;
 		Quaternion moduleRotation = Quaternion.identity;
 		
 		switch (module.name) 
 		{
 		case "TeleportFloor":
-			moduleTransform = new Vector3(module.transform.position.x,module.transform.position.y+0.4F,module.transform.position.z);
+			modulePosition = new Vector3(module.transform.position.x,module.transform.position.y+0.4F,module.transform.position.z);
 			moduleRotation = Quaternion.Euler(-90f, 0, 0);
 			break;
 		case "Mirror":	
-			moduleTransform = module.transform.parent.parent.transform.position + new Vector3(0,1.5f,0);
+			modulePosition = module.transform.parent.parent.transform.position + new Vector3(0,1.5f,0);
 			moduleRotation = module.transform.parent.parent.transform.rotation;
 			break;
 		case "Computer":
-			moduleTransform = module.transform.parent.transform.position + new Vector3(0,1.5f,0);
+			modulePosition = module.transform.parent.transform.position + new Vector3(0,1.5f,0);
 			moduleRotation = Quaternion.Euler(0, 0, 0);
 			break;
 		default:
-			moduleTransform = module.transform.parent.transform.position + new Vector3(0,1.5f,0);
+			modulePosition = module.transform.parent.transform.position + new Vector3(0,1.5f,0);
 			moduleRotation = Quaternion.identity;
 			break;
 		}
@@ -55,7 +55,7 @@ public class DestinationMarkerController : MonoBehaviour {
 			moduleRotation = Quaternion.Euler(pRotation);
 		}
 
-		this.ShowMarker (moduleTransform,moduleRotation);
+		this.ShowMarker (modulePosition,moduleRotation);
 		
 	}
 	

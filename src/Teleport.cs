@@ -22,7 +22,7 @@ public class Teleport : WirePart, IFloorCallbacks
 
     Animator anims;
 
-    Material texture;
+    Material meshMaterial;
 
     public string teleCol;
 
@@ -57,10 +57,10 @@ public class Teleport : WirePart, IFloorCallbacks
     {
 
         base.Start();
-        texture = transform.FindChild("MeshParent").GetComponentInChildren<Renderer>().material;
+        meshMaterial = transform.FindChild("MeshParent").GetComponentInChildren<Renderer>().material;
 
         // Any mesh material whose name lacks "Blue" is treated as orange, including other colors.
-        if (texture.name.Contains("Blue"))
+        if (meshMaterial.name.Contains("Blue"))
         {
             teleCol = "blue";
             loopingPart = transform.FindChild("MeshParent").FindChild("ParticleBlue").GetComponent<ParticleSystem>();

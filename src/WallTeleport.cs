@@ -12,9 +12,9 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
 	AudioManager am;
 	GameObject companion;
 	Vector3 pDes;
-	Teleport teleporterGO;
+	Teleport teleporter;
 	Animator playerAnim;
-	Material texture;
+	Material meshMaterial;
 	public string teleCol;
 	ParticleSystem loopingPart;
 
@@ -24,7 +24,7 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
 	{
 		am = GameObject.FindGameObjectWithTag ("AudioController").GetComponent<AudioManager> ();
 
-		teleporterGO = transform.parent.GetComponent<Teleport>();
+		teleporter = transform.parent.GetComponent<Teleport>();
 		interactionPoint = transform.parent.FindChild ("InteractionPoint");
 		insidePoint = transform.parent.FindChild ("InsidePoint");
 		companion = GameObject.FindGameObjectWithTag ("Companion");
@@ -38,8 +38,8 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
 
 		HideOtherModules();
 
-		texture = transform.parent.FindChild ("MeshParent").GetComponentInChildren<Renderer> ().material;
-		if (texture.name.Contains ("Blue")) 
+		meshMaterial = transform.parent.FindChild ("MeshParent").GetComponentInChildren<Renderer> ().material;
+		if (meshMaterial.name.Contains ("Blue")) 
 		{
 			teleCol = "blue";
 			loopingPart = transform.parent.FindChild ("MeshParent").FindChild ("ParticleBlue").GetComponent<ParticleSystem> ();
@@ -185,7 +185,7 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
 
 		// A teleport needs more than one connected teleporter and no floor rotating; only then does
 		// the player move to the destination floor.
-		if(teleporterGO.connectedTo.Count > 1 && !panning)
+		if(teleporter.connectedTo.Count > 1 && !panning)
 		{
 			player.transform.SetParent(teleport.GetComponent<Teleport> ().floor);
 			player.UpdateFloorNumber ();
@@ -255,7 +255,7 @@ public class WallTeleport : MonoBehaviour, IFloorCallbacks, Inputs
             // on the player's floor to send the player here.
             if (hit.transform.gameObject.GetComponentInParent<FloorController>().floorNumber == player.GetComponent<PlayerController>().GetFloorNumber())
             {
-                TeleportToWalk(findNext(teleporterGO.connectedTo));
+                TeleportToWalk(findNext(teleporter.connectedTo));
 
             }
             else
