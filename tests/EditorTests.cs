@@ -17,7 +17,7 @@ static class Kit
     public static Transform Floor(int n) { return GameObject.Find("Floor" + n).transform; }
 }
 
-/// <summary>Job 27: the level editor, its save string and the play-mode tower.</summary>
+/// <summary>The level editor, its save string and the play-mode tower.</summary>
 public class LevelEditorTests
 {
     /// <summary>Five floors with Geometry/Hallways/side/Mechanics/Module1..4 slots, the input and the editor.</summary>
@@ -97,7 +97,7 @@ public class LevelEditorTests
     }
 }
 
-/// <summary>Job 14: floor teleport pads on the test level.</summary>
+/// <summary>Floor teleport pads on the test level.</summary>
 public class FloorTeleportTests
 {
     /// <summary>A pad sunk into its floor's slab, so its ray down sees the floor below.</summary>
@@ -207,7 +207,7 @@ public class FloorTeleportTests
     }
 }
 
-/// <summary>Job 25: triggers and pickups the player walks into.</summary>
+/// <summary>Triggers and pickups the player walks into.</summary>
 public class TriggerTests
 {
     static GameObject Box(string name, float x, bool trigger, params System.Type[] types)
@@ -283,7 +283,7 @@ public class TriggerTests
     }
 }
 
-/// <summary>Job 28: ambient motion, vsync and the explosion.</summary>
+/// <summary>Ambient motion, vsync and the explosion.</summary>
 public class AmbientTests
 {
     static Transform Make(string name, System.Type type, float x = 0, float z = 0)

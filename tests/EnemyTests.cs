@@ -6,7 +6,7 @@ using TouchScript.Gestures.Simple;
 using TouchScript.Behaviors;
 using Xunit;
 
-/// <summary>Jobs 22, 23 and 26: enemies, death and the camera, in the test level.</summary>
+/// <summary>Enemies, death and the camera, in the test level.</summary>
 public class EnemyTests
 {
     public EnemyTests() { Engine.Reset(); }
@@ -61,7 +61,7 @@ public class EnemyTests
 
     static Vector3 Flat(Transform t) { return new Vector3(t.position.x, 0, t.position.z); }
 
-    // Job 22: the own floor's waypoints, in the order of their names' third character, back and forth.
+    // The own floor's waypoints, in the order of their names' third character, back and forth.
     [Fact]
     public void EnemyPatrolsItsOwnFloorsWaypointsInOrder()
     {
@@ -86,7 +86,7 @@ public class EnemyTests
         Assert.Equal(new[] { "Wc1", "Wa2", "Wb3", "Wa2", "Wc1" }, seen.GetRange(0, 5));
     }
 
-    // Job 22: at a waypoint the enemy stands and turns the short way toward the next, then walks on.
+    // At a waypoint the enemy stands and turns the short way toward the next, then walks on.
     [Fact]
     public void EnemyTurnsTowardTheNextWaypointBeforeWalkingOn()
     {
@@ -106,7 +106,7 @@ public class EnemyTests
         Assert.True(t.position.x < 2.5f);
     }
 
-    // Job 22: a waypoint out of reach (a level up) leaves a back-and-forth and a round patroller on patrol.
+    // A waypoint out of reach (a level up) leaves a back-and-forth and a round patroller on patrol.
     [Fact]
     public void EnemiesWithNoReachableWaypointKeepPatrolling()
     {
@@ -123,7 +123,7 @@ public class EnemyTests
         Assert.Same(round.patrolState, round.currentState);
     }
 
-    // Job 22: sight of the player starts a chase that ends in the catch.
+    // Sight of the player starts a chase that ends in the catch.
     [Fact]
     public void EnemyThatSeesThePlayerChasesAndCatchesIt()
     {
@@ -138,7 +138,7 @@ public class EnemyTests
         Assert.Contains(AkSoundEngine.PostedEvents, s => s.name == "Play_DieElectric_WhenKilledBySpiderEnemy");
     }
 
-    // Job 22: a chaser and a shooter that lose the player search on the spot, then patrol again.
+    // A chaser and a shooter that lose the player search on the spot, then patrol again.
     [Fact]
     public void EnemiesThatLoseThePlayerSearchThenPatrolAgain()
     {
@@ -165,7 +165,7 @@ public class EnemyTests
         Assert.False(PlayerAnim.GetBool("DeathLaser"));
     }
 
-    // Job 22: a shooter's laser flies to the player and kills it; the bots then sleep.
+    // A shooter's laser flies to the player and kills it; the bots then sleep.
     [Fact]
     public void ShootersLaserFliesToThePlayerAndKillsIt()
     {
@@ -183,7 +183,7 @@ public class EnemyTests
         Assert.False(e.activeBots);
     }
 
-    // Job 22: a guard stands 2 s, then turns round.
+    // A guard stands 2 s, then turns round.
     [Fact]
     public void GuardTurnsHalfRoundAfterTwoSeconds()
     {
@@ -195,7 +195,7 @@ public class EnemyTests
         Assert.Equal(180f, e.parentLAZER.transform.localEulerAngles.y, 0);
     }
 
-    // Job 22: the agent rests while the enemy's own floor turns, then the patrol goes on.
+    // The agent rests while the enemy's own floor turns, then the patrol goes on.
     [Fact]
     public void EnemyAgentIsOffWhileItsFloorTurnsThenPatrolsOn()
     {
@@ -236,7 +236,7 @@ public class EnemyTests
         fade.AddComponent<ScreenFader>();
     }
 
-    // Job 23: caught from behind, the player dies, the screen fades to black and the level reloads.
+    // Caught from behind, the player dies, the screen fades to black and the level reloads.
     [Fact]
     public void CaughtPlayerDiesFadesToBlackAndLevelReloads()
     {
@@ -262,7 +262,7 @@ public class EnemyTests
         Assert.Equal("Level001", Application.loadedLevelName);
     }
 
-    // Job 26: a walk turns the camera round to the player's side of the tower; a pan on the base
+    // A walk turns the camera round to the player's side of the tower; a pan on the base
     // turns it on from there.
     [Fact]
     public void WalkTurnsTheCameraToThePlayersSideThenBasePanTurnsIt()
@@ -289,7 +289,7 @@ public class EnemyTests
         Assert.InRange(Quaternion.Angle(Container.rotation, before), 80f, 100f);
     }
 
-    // Job 26: the glove's cinematic zooms in and back out; a camera pan is refused while zoomed in.
+    // The glove's cinematic zooms in and back out; a camera pan is refused while zoomed in.
     [Fact]
     public void CinematicZoomsInAndBackAndBlocksCameraPans()
     {

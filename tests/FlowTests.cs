@@ -7,7 +7,7 @@ using TouchScript.Gestures;
 using TouchScript.Gestures.Simple;
 using Xunit;
 
-/// <summary>Jobs 11, 18, 19, 20 and 21: intro, companion, glove, prisoners and the exit.</summary>
+/// <summary>Intro, companion, glove, prisoners and the exit.</summary>
 public class FlowTests
 {
     public FlowTests() { Engine.Reset(); }
@@ -325,7 +325,7 @@ public class FlowTests
             lennon = Companion(Floor(0), V(-1, -3));
             Transform bot = Add("EnemyLazer", Floor(1), V(3, 3), typeof(NavMeshAgent), typeof(Animator));
             bot.tag = "Enemy";
-            // Off: only its sleep is seen here, its patrol is job 22's.
+            // Off: only its sleep is seen here, its patrol is the enemy tests'.
             (guard = Add<StatePatternEnemy>("Brain", bot)).enabled = false;
         });
         PlayerPrefs.SetInt("localPrisoners", 2);

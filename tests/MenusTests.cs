@@ -7,7 +7,7 @@ using TouchScript.Gestures;
 using TouchScript.Gestures.Simple;
 using Xunit;
 
-/// <summary>Jobs 1 and 4 to 10: splash, settings, sound, the level picker, navigation and the store.</summary>
+/// <summary>Splash, settings, sound, the level picker, navigation and the store.</summary>
 public class MenusTests
 {
     static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
@@ -109,7 +109,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job1_Splash()
+    public void Splash()
     {
         Engine.AddScene("GameSplash", () => Make("Splash", null, typeof(SplashScreenController)).GetComponent<SplashScreenController>().loadLevelAfter = 2);
         Engine.AddScene("Story", () => { });
@@ -128,7 +128,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job4_SettingsMenu()
+    public void SettingsMenu()
     {
         Engine.AddScene("Level009", SettingsScene);
         Engine.AddScene("LevelPicker", SettingsScene);
@@ -169,7 +169,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job5_SoundAndOptions()
+    public void SoundAndOptions()
     {
         Engine.AddScene("Level001", () =>
         {
@@ -198,7 +198,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job6_LevelPickerLocks()
+    public void LevelPickerLocks()
     {
         PlayerPrefs.SetInt("PrisonersLevel001", 2);
         Picker(3);
@@ -231,7 +231,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job7_PaidLevels()
+    public void PaidLevels()
     {
         Engine.AddScene("Level003", LevelScene);
         Picker(3);
@@ -251,7 +251,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job8_LevelPickerScrolling()
+    public void LevelPickerScrolling()
     {
         Picker(2);
         Assert.Equal(-26f, P("Tower").localPosition.y, 3);
@@ -278,7 +278,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job9_LevelNavigationAndHud()
+    public void LevelNavigationAndHud()
     {
         foreach (string level in Levels) Engine.AddScene(level, LevelScene);
         Load("Level001");
@@ -304,7 +304,7 @@ public class MenusTests
     }
 
     [Fact]
-    public void Job10_EditorStore()
+    public void EditorStore()
     {
         Engine.AddScene("LevelPicker", () => Make("Store", null, typeof(Store)));
         Load("LevelPicker");

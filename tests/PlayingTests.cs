@@ -4,7 +4,7 @@ using TouchScript.Behaviors;
 using TouchScript.Gestures.Simple;
 using Xunit;
 
-/// <summary>Jobs 12 and 13: tap to move and floor rotation, driven by input through the level.</summary>
+/// <summary>Tap to move and floor rotation, driven by input through the level.</summary>
 public class PlayingTests
 {
     static GameObject Player { get { return GameObject.FindGameObjectWithTag("Player"); } }

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 24 (tutorial subtitles), job 3 (localisation) and job 2 (story and language).</summary>
+/// <summary>Tutorial subtitles, localisation, and the story and its language.</summary>
 public class SubtitlesTests
 {
     public SubtitlesTests() { Engine.Reset(); }

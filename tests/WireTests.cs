@@ -4,7 +4,7 @@ using UnityEngine;
 using TouchScript.Gestures.Simple;
 using Xunit;
 
-/// <summary>Jobs 15, 16 and 17: the wire network with mirror teleports, computers and doors, colour doors.</summary>
+/// <summary>The wire network with mirror teleports, computers and doors, colour doors.</summary>
 public class WireTests
 {
     public WireTests() { Engine.Reset(); }
@@ -104,7 +104,7 @@ public class WireTests
     static GameObject Tele(int floor) { return GameObject.Find("Floor" + floor).GetComponentInChildren<Teleport>().gameObject; }
 
     [Fact]
-    public void Job15_LinkedMirrorCarriesPlayerUpAndTurnsUnlinkAndRelink()
+    public void LinkedMirrorCarriesPlayerUpAndTurnsUnlinkAndRelink()
     {
         MirrorLevel(true);
         GameObject low = Tele(0), high = Tele(1);
@@ -211,7 +211,7 @@ public class WireTests
     static void TapComputer() { TestLevel.Tap(GameObject.Find("Computer").transform.position); }
 
     [Fact]
-    public void Job16_ComputerTappedWithCompanionDropsWiredFieldWithCinematic()
+    public void ComputerTappedWithCompanionDropsWiredFieldWithCinematic()
     {
         ComputerLevel(true, false);
         Assert.True(Posted("Play_ComputerTurnOn"));
@@ -292,7 +292,7 @@ public class WireTests
     static DoorColorType Colour(string door) { return GameObject.Find(door).GetComponent<ColorWallTeleport>().GetCurrentDoorColorType(); }
 
     [Fact]
-    public void Job17_SwapButtonRecoloursWiredDoorsAndPairedDoorCarriesPlayerUp()
+    public void SwapButtonRecoloursWiredDoorsAndPairedDoorCarriesPlayerUp()
     {
         SwapLevel();
         TestLevel.Tap(GameObject.Find("SwapButton").transform.position);
